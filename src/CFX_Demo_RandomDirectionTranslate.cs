@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class CFX_Demo_RandomDirectionTranslate : MonoBehaviour
+{
+    private Vector3 dir;
+    public float speed = 30;
+    public Vector3 baseDir = Vector3.zero;
+    public Vector3 axis = Vector3.forward;
+    public bool gravity = false;
+
+    void Start()
+    {
+        dir = new Vector3(Random.Range(0f, 360f), Random.Range(0f, 360f), Random.Range(0f, 360f)).normalized;
+        // Scaling after normalizing means a zero axis component removes that direction, so the
+        // default keeps only Z.
+        dir.Scale(axis);
+        dir += baseDir;
+    }
+
+    void Update()
+    {
+        transform.Translate(dir * speed * Time.deltaTime);
+        if (gravity)
+        {
+            transform.Translate(Physics.gravity * Time.deltaTime);
+        }
+    }
+}
