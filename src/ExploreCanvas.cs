@@ -1,5 +1,4 @@
 using Lean.Localization;
-using Lean.Transition;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,4 @@
-using Com.LuisPedroFonseca.ProCamera2D;
 using Lean.Localization;
-using Lean.Transition;
 using System;
 using System.Collections;
 using System.Collections.Generic;

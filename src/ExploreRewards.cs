@@ -1,5 +1,3 @@
-using Lean.Gui;
-using Lean.Transition;
 using TMPro;
 using UnityEngine;
 

@@ -1,7 +1,4 @@
-using BayatGames.SaveGameFree.Examples;
-using Com.LuisPedroFonseca.ProCamera2D;
 using DG.Tweening;
-using Lean.Transition;
 using System.Collections;
 using UnityEngine;
 

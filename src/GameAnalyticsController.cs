@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameAnalyticsSDK.Setup;
 
 public class GameAnalyticsController : MonoBehaviour
 {

@@ -1,0 +1,28 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Revive at the point of death: after the burst the ship is lifted back to the course's middle
+/// without collisions, then play resumes as after a sector break.
+/// </summary>
+public class RevivePU : PowerUp
+{
+    public float rise_speed = 10f;
+    public float revive_time = 1f;
+
+    public override void Use(GameObject deathFX, Vector3 deathPos, AudioClip deathSfx)
+    {
+        base.Use(deathFX, deathPos, deathSfx);
+        Player.p.DisableCollision();
+        Player.p.EnableSectorBreakMode(EndlessController.ec.spawnLocation.x, rise_speed);
+        action = ReviveCo();
+        StartCoroutine(action);
+    }
+
+    private IEnumerator ReviveCo()
+    {
+        yield return new WaitForSecondsRealtime(revive_time);
+        action = null;
+        Player.p.DisableSectorBreakMode();
+    }
+}
