@@ -127,7 +127,7 @@ namespace Facebook.Unity
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
         {
             initCalled = true;
-            FacebookRunner.Later(() =>
+            LaterRunner.Later("Facebook", () =>
             {
                 IsInitialized = true;
                 if (onInitComplete != null)
@@ -150,7 +150,7 @@ namespace Facebook.Unity
             bool cancel = user.CancelNextLogin;
             user.CancelNextLogin = false;
             List<string> granted = permissions == null ? new List<string>() : new List<string>(permissions);
-            FacebookRunner.Later(() =>
+            LaterRunner.Later("Facebook", () =>
             {
                 Result result;
                 if (cancel)
@@ -175,7 +175,7 @@ namespace Facebook.Unity
         {
             CheckInit();
             Result result = Graph(query);
-            FacebookRunner.Later(() =>
+            LaterRunner.Later("Facebook", () =>
             {
                 if (callback != null)
                 {
@@ -211,7 +211,7 @@ namespace Facebook.Unity
                 result = new Result(global::MiniJSON.JsonCore.Serialize(raw), null, false);
                 result.To = recipients;
             }
-            FacebookRunner.Later(() =>
+            LaterRunner.Later("Facebook", () =>
             {
                 if (callback != null)
                 {
@@ -225,7 +225,7 @@ namespace Facebook.Unity
             public static void RefreshCurrentAccessToken(FacebookDelegate<IAccessTokenRefreshResult> callback)
             {
                 CheckInit();
-                FacebookRunner.Later(() =>
+                LaterRunner.Later("Facebook", () =>
                 {
                     Result result;
                     if (!IsLoggedIn)
@@ -344,42 +344,6 @@ namespace Facebook.Unity
             Error = error;
             Cancelled = cancelled;
             ResultDictionary = global::MiniJSON.JsonCore.Deserialize(rawResult) as IDictionary<string, object>;
-        }
-    }
-
-    /// <summary>Hidden persistent behaviour that runs queued SDK answers on a later frame.</summary>
-    internal sealed class FacebookRunner : MonoBehaviour
-    {
-        private static FacebookRunner runner;
-        private static readonly List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
-
-        public static void Later(Action action)
-        {
-            if (runner == null)
-            {
-                queue.Clear();
-                GameObject go = new GameObject("Facebook (stand-in)");
-                DontDestroyOnLoad(go);
-                runner = go.AddComponent<FacebookRunner>();
-            }
-            queue.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-        }
-
-        private void Update()
-        {
-            List<KeyValuePair<int, Action>> due = queue.FindAll(p => p.Key < Time.frameCount);
-            queue.RemoveAll(p => p.Key < Time.frameCount);
-            foreach (KeyValuePair<int, Action> p in due)
-            {
-                try
-                {
-                    p.Value();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
         }
     }
 }

@@ -8,10 +8,5 @@ namespace Facebook.MiniJSON
         {
             return global::MiniJSON.JsonCore.Deserialize(json);
         }
-
-        public static string Serialize(object obj)
-        {
-            return global::MiniJSON.JsonCore.Serialize(obj);
-        }
     }
 }

@@ -17,11 +17,6 @@ namespace MiniJSON
         {
             return JsonCore.Deserialize(json);
         }
-
-        public static string Serialize(object obj)
-        {
-            return JsonCore.Serialize(obj);
-        }
     }
 
     /// <summary>

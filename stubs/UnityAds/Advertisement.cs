@@ -39,7 +39,7 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady(string placementId)
         {
-            return StandInReady && !(showing && AdsRunner.Alive);
+            return StandInReady && !(showing && LaterRunner.Alive("UnityAds"));
         }
 
         public static void Show(ShowOptions showOptions)
@@ -53,13 +53,13 @@ namespace UnityEngine.Advertisements
             if (!IsReady(placementId))
             {
                 Debug.LogWarning("Advertisement: placement " + (placementId ?? DefaultPlacement) + " is not ready");
-                AdsRunner.Later(() => Deliver(callback, ShowResult.Failed));
+                LaterRunner.Later("UnityAds", () => Deliver(callback, ShowResult.Failed));
                 return;
             }
             showing = true;
             StandInShown.Add(placementId ?? DefaultPlacement);
             ShowResult result = StandInResult;
-            AdsRunner.Later(() =>
+            LaterRunner.Later("UnityAds", () =>
             {
                 showing = false;
                 Deliver(callback, result);
@@ -71,47 +71,6 @@ namespace UnityEngine.Advertisements
             if (callback != null)
             {
                 callback(result);
-            }
-        }
-    }
-
-    /// <summary>Hidden persistent behaviour that runs queued ad results on a later frame.</summary>
-    internal sealed class AdsRunner : MonoBehaviour
-    {
-        private static AdsRunner runner;
-        private static readonly List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
-
-        public static bool Alive
-        {
-            get { return runner != null; }
-        }
-
-        public static void Later(Action action)
-        {
-            if (runner == null)
-            {
-                queue.Clear();
-                GameObject go = new GameObject("UnityAds (stand-in)");
-                DontDestroyOnLoad(go);
-                runner = go.AddComponent<AdsRunner>();
-            }
-            queue.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-        }
-
-        private void Update()
-        {
-            List<KeyValuePair<int, Action>> due = queue.FindAll(p => p.Key < Time.frameCount);
-            queue.RemoveAll(p => p.Key < Time.frameCount);
-            foreach (KeyValuePair<int, Action> p in due)
-            {
-                try
-                {
-                    p.Value();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
             }
         }
     }

@@ -226,11 +226,11 @@ namespace UnityEngine.Purchasing
             }
             if (products.Count == 0)
             {
-                PurchasingRunner.Later(() => listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable));
+                LaterRunner.Later("UnityPurchasing", () => listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable));
                 return;
             }
             StoreController controller = new StoreController(listener, new ProductCollection(products));
-            PurchasingRunner.Later(() => listener.OnInitialized(controller, controller));
+            LaterRunner.Later("UnityPurchasing", () => listener.OnInitialized(controller, controller));
         }
 
         internal static bool TakePaid()
@@ -285,17 +285,17 @@ namespace UnityEngine.Purchasing
             if (product == null)
             {
                 Product unknown = new Product(new ProductDefinition(productId, ProductType.Consumable), null);
-                PurchasingRunner.Later(() => listener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable));
+                LaterRunner.Later("UnityPurchasing", () => listener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable));
                 return;
             }
-            if (pending && PurchasingRunner.Alive)
+            if (pending && LaterRunner.Alive("UnityPurchasing"))
             {
-                PurchasingRunner.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
+                LaterRunner.Later("UnityPurchasing", () => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
                 return;
             }
             pending = true;
             bool paid = StandInStore.TakePaid();
-            PurchasingRunner.Later(() =>
+            LaterRunner.Later("UnityPurchasing", () =>
             {
                 pending = false;
                 if (!paid)
@@ -308,47 +308,6 @@ namespace UnityEngine.Purchasing
                 product.receipt = StandInStore.MakeReceipt(product, orderId);
                 listener.ProcessPurchase(new PurchaseEventArgs(product));
             });
-        }
-    }
-
-    /// <summary>Hidden persistent behaviour that runs queued store answers on a later frame.</summary>
-    internal sealed class PurchasingRunner : MonoBehaviour
-    {
-        private static PurchasingRunner runner;
-        private static readonly List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
-
-        public static bool Alive
-        {
-            get { return runner != null; }
-        }
-
-        public static void Later(Action action)
-        {
-            if (runner == null)
-            {
-                queue.Clear();
-                GameObject go = new GameObject("UnityPurchasing (stand-in)");
-                DontDestroyOnLoad(go);
-                runner = go.AddComponent<PurchasingRunner>();
-            }
-            queue.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-        }
-
-        private void Update()
-        {
-            List<KeyValuePair<int, Action>> due = queue.FindAll(p => p.Key < Time.frameCount);
-            queue.RemoveAll(p => p.Key < Time.frameCount);
-            foreach (KeyValuePair<int, Action> p in due)
-            {
-                try
-                {
-                    p.Value();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
         }
     }
 }
