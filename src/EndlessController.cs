@@ -174,8 +174,8 @@ public class EndlessController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each sector goes at the previous sector's y plus the new sector's endPos local y. Example:
-	/// previous at 0, endPos.y 20, so the new one goes at 20. The break sector follows the last
+	/// Each sector goes at the previous sector's y plus the previous sector's endPos local y. Example:
+	/// previous at 0 with endPos.y 20, so the new one goes at 20. The break sector follows the last
 	/// one, and spawnLocation moves to the break sector's end so the next block continues from
 	/// there.
 	/// </summary>
@@ -188,7 +188,7 @@ public class EndlessController : MonoBehaviour
 		for (int i = 1; i < nextBlock.Count; i++)
 		{
 			num = sector.transform.position.y;
-			num2 = num + nextBlock[i].endPos.localPosition.y;
+			num2 = num + sector.endPos.localPosition.y;
 			sector = UnityEngine.Object.Instantiate(nextBlock[i], new Vector3(4f, num2, 0f), Quaternion.identity, base.transform);
 			currentBlock.Add(sector);
 		}

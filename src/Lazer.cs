@@ -10,6 +10,16 @@ public class Lazer : MonoBehaviour
     {
         if (!Player.p.dead)
         {
+            // As a deadly wall: endless offers a revive first, other modes fail the goal.
+            if (Controller.c.current_level.difficulty == Difficulty.ENDLESS)
+            {
+                Player.p.CheckPowerups(Player.p.transform.position);
+            }
+            else
+            {
+                Player.p.KillPlayer(Player.p.transform.position);
+                ScoreController.sc.GoalFailed();
+            }
         }
     } 
 }

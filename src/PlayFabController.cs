@@ -2226,11 +2226,11 @@ public class PlayFabController : MonoBehaviour
 				{
 					allPerfectEasy = false;
 				}
-				else if (i < 2)
+				if (i < 2)
 				{
 					allGoodEasy = false;
 				}
-				else if (i < 1)
+				if (i < 1)
 				{
 					allStarsEasy = false;
 				}
@@ -2242,11 +2242,11 @@ public class PlayFabController : MonoBehaviour
 				{
 					allPerfectMedium = false;
 				}
-				else if (i < 2)
+				if (i < 2)
 				{
 					allGoodMedium = false;
 				}
-				else if (i < 1)
+				if (i < 1)
 				{
 					allStarsMedium = false;
 				}
@@ -2258,11 +2258,11 @@ public class PlayFabController : MonoBehaviour
 				{
 					allPerfectHard = false;
 				}
-				else if (i < 2)
+				if (i < 2)
 				{
 					allGoodHard = false;
 				}
-				else if (i < 1)
+				if (i < 1)
 				{
 					allStarsHard = false;
 				}
@@ -2274,11 +2274,11 @@ public class PlayFabController : MonoBehaviour
 				{
 					allPerfectBonus = false;
 				}
-				else if (i < 2)
+				if (i < 2)
 				{
 					allGoodBonus = false;
 				}
-				else if (i < 1)
+				if (i < 1)
 				{
 					allStarsBonus = false;
 				}
@@ -2290,8 +2290,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr3 != null)
 		{
-			if (!pr3.collected)
+			if (!pr3.collected && allPerfectEasy)
 			{
+				RequestPlayerReward(3);
 			}
 		}
 		PlayerReward pr7 = p_rewards_list.Find((PlayerReward rw) =>
@@ -2300,8 +2301,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr7 != null)
 		{
-			if (!pr7.collected)
+			if (!pr7.collected && allGoodEasy)
 			{
+				RequestPlayerReward(7);
 			}
 		}
 
@@ -2311,8 +2313,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr11 != null)
 		{
-			if (!pr11.collected)
+			if (!pr11.collected && allStarsEasy)
 			{
+				RequestPlayerReward(11);
 			}
 		}
 		PlayerReward pr4 = p_rewards_list.Find((PlayerReward rw) =>
@@ -2321,8 +2324,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr4 != null)
 		{
-			if (!pr4.collected)
+			if (!pr4.collected && allPerfectMedium)
 			{
+				RequestPlayerReward(4);
 			}
 		}
 		PlayerReward pr8 = p_rewards_list.Find((PlayerReward rw) =>
@@ -2331,8 +2335,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr8 != null)
 		{
-			if (!pr8.collected)
+			if (!pr8.collected && allGoodMedium)
 			{
+				RequestPlayerReward(8);
 			}
 		}
 		PlayerReward pr12 = p_rewards_list.Find((PlayerReward rw) =>
@@ -2341,8 +2346,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr12 != null)
 		{
-			if (!pr12.collected)
+			if (!pr12.collected && allStarsMedium)
 			{
+				RequestPlayerReward(12);
 			}
 		}
 		PlayerReward pr5 = p_rewards_list.Find((PlayerReward rw) =>
@@ -2351,8 +2357,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr5 != null)
 		{
-			if (!pr5.collected)
+			if (!pr5.collected && allPerfectHard)
 			{
+				RequestPlayerReward(5);
 			}
 		}
 		PlayerReward pr9 = p_rewards_list.Find((PlayerReward rw) =>
@@ -2361,8 +2368,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr9 != null)
 		{
-			if (!pr9.collected)
+			if (!pr9.collected && allGoodHard)
 			{
+				RequestPlayerReward(9);
 			}
 		}
 		PlayerReward pr13 = p_rewards_list.Find((PlayerReward rw) =>
@@ -2371,8 +2379,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr13 != null)
 		{
-			if (!pr13.collected)
+			if (!pr13.collected && allStarsHard)
 			{
+				RequestPlayerReward(13);
 			}
 
 		}
@@ -2382,8 +2391,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr6 != null)
 		{
-			if (!pr6.collected)
+			if (!pr6.collected && allPerfectBonus)
 			{
+				RequestPlayerReward(6);
 			}
 		}
 		PlayerReward pr10 = p_rewards_list.Find((PlayerReward rw) =>
@@ -2392,8 +2402,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr10 != null)
 		{
-			if (!pr10.collected)
+			if (!pr10.collected && allGoodBonus)
 			{
+				RequestPlayerReward(10);
 			}
 		}
 		PlayerReward pr14 = p_rewards_list.Find((PlayerReward rw) =>
@@ -2402,8 +2413,9 @@ public class PlayFabController : MonoBehaviour
 		});
 		if (pr14 != null)
 		{
-			if (!pr14.collected)
+			if (!pr14.collected && allStarsBonus)
 			{
+				RequestPlayerReward(14);
 			}
 		}
 	}

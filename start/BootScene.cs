@@ -24,7 +24,8 @@ public static class BootScene
     {
         Service<Storage>();
         Controller controller = Service<Controller>();
-        Service<PlayFabController>();
+        // The scene serializes the reward list as an empty list.
+        Service<PlayFabController>().p_rewards_list = new System.Collections.Generic.List<PlayerReward>();
         Service<FacebookController>();
         Service<GameAnalyticsController>();
         Service<SoundFXController>();
@@ -106,6 +107,6 @@ public static class BootScene
     {
         PlayFabController pf = PlayFabController.playfab_control;
         return pf.logged_in && pf.pf_built && pf.inventoryChecked && pf.got_account_info && VirtualCurrencyStore.vcs.catalogSorted
-            && pf.p_rewards_list != null && pf.has_explore_data;
+            && pf.p_rewards_list.Count > 0 && pf.has_explore_data;
     }
 }
