@@ -13,10 +13,10 @@ using D = Sector.Diff_lvl;
 public class EndlessTests : GameTest
 {
     GameObject hold;
-    ScoreController S;
-    Player P;
-    EndlessController E;
-    EndPanel EP;
+    ScoreController score;
+    Player player;
+    EndlessController endless;
+    EndPanel endPanel;
     PowerUp common, rare;
 
     static Vector3 V(float y) => new Vector3(4, y, 0);
@@ -81,22 +81,22 @@ public class EndlessTests : GameTest
         hold = new GameObject("Prefabs");
         hold.SetActive(false);
         var pg = new GameObject("Player");
-        P = pg.AddComponent<Player>();
-        P.rb2d = pg.AddComponent<Rigidbody2D>();
-        P.rb2d.gravityScale = 0;
-        P.cc2d = pg.AddComponent<CircleCollider2D>();
+        player = pg.AddComponent<Player>();
+        player.rb2d = pg.AddComponent<Rigidbody2D>();
+        player.rb2d.gravityScale = 0;
+        player.cc2d = pg.AddComponent<CircleCollider2D>();
         Fill(pg.AddComponent<Controls>());
-        P.visuals = pg;
-        Fill(P);
+        player.visuals = pg;
+        Fill(player);
         pg.transform.position = V(5);
         new GameObject("Camera").AddComponent<CustomCamera>();
         New<CircuitTimer>();
         New<StoreController>();
-        EP = New<EndPanel>();
+        endPanel = New<EndPanel>();
         var hud = new GameObject("HUD");
         hud.AddComponent<Canvas>();
-        S = Fill(hud.AddComponent<ScoreController>());
-        S.slowmo_meter = New<CapacityUI>();
+        score = Fill(hud.AddComponent<ScoreController>());
+        score.slowmo_meter = New<CapacityUI>();
         var brk = Sec<BreakSector>(D.EASY, 5);
         var box = Trig<BoxCollider2D>(brk);
         box.size = new Vector2(8, 5);
@@ -113,22 +113,22 @@ public class EndlessTests : GameTest
         common = Pre<PowerUp>();
         rare = Pre<RevivePU>();
         rare.powerup_type = PowerUp.POWERUP_TYPE.RARE;
-        E = new GameObject("Course").AddComponent<EndlessController>();
-        E.sectors = new List<Sector> { Sec<Sector>(D.EASY, 10), Sec<Sector>(D.EASY, 20), Sec<Sector>(D.HARD, 15), Sec<Sector>(D.HARD, 25) };
-        E.spawnablePowerups = new List<PowerUp> { common, rare };
-        E.breakSector = brk;
-        E.gem_pickup = gems;
-        E.credit_pickup = creds;
-        E.GemPickupDisplay = Note<GemNotification>();
-        E.CreditsPickupDisplay = Note<CreditNotification>();
-        E.rev_panel = New<RevivePanel>();
-        E.rev_panel.enabled = false;
-        E.best_daily_prefab = marker.gameObject;
-        E.blockSize = 3;
-        E.GEM_SPAWN_TIME = 1;
-        E.CREDIT_SPAWN_TIME = 6;
-        E.spawnLocation = V(0);
-        Fill(E);
+        endless = new GameObject("Course").AddComponent<EndlessController>();
+        endless.sectors = new List<Sector> { Sec<Sector>(D.EASY, 10), Sec<Sector>(D.EASY, 20), Sec<Sector>(D.HARD, 15), Sec<Sector>(D.HARD, 25) };
+        endless.spawnablePowerups = new List<PowerUp> { common, rare };
+        endless.breakSector = brk;
+        endless.gem_pickup = gems;
+        endless.credit_pickup = creds;
+        endless.GemPickupDisplay = Note<GemNotification>();
+        endless.CreditsPickupDisplay = Note<CreditNotification>();
+        endless.rev_panel = New<RevivePanel>();
+        endless.rev_panel.enabled = false;
+        endless.best_daily_prefab = marker.gameObject;
+        endless.blockSize = 3;
+        endless.GEM_SPAWN_TIME = 1;
+        endless.CREDIT_SPAWN_TIME = 6;
+        endless.spawnLocation = V(0);
+        Fill(endless);
     }
 
     void Load()
@@ -143,22 +143,22 @@ public class EndlessTests : GameTest
     {
         T p = New<T>();
         p.gameObject.SetActive(false);
-        E.playerInactivePowerups.Add(p);
+        endless.playerInactivePowerups.Add(p);
         return p;
     }
 
     // The ship reaches height y, then slides on a deadly wall.
     void Die(float y)
     {
-        P.transform.position = V(y);
+        player.transform.position = V(y);
         Engine.Frame();
         var w = new GameObject("Wall") { layer = 8 };
         w.transform.position = V(y - 0.7f);
         w.AddComponent<BoxCollider2D>().size = new Vector2(9, 1);
         w.AddComponent<Wall>().wall_type = Wall.WallType.DEADLY;
-        P.ray_layer_mask = 1 << 8;
-        P.transform.position = V(y);
-        P.current_state = Player.State.SLIDING_ABOVE_HORIZONTAL;
+        player.ray_layer_mask = 1 << 8;
+        player.transform.position = V(y);
+        player.current_state = Player.State.SLIDING_ABOVE_HORIZONTAL;
         Engine.Frame();
     }
 
@@ -170,36 +170,36 @@ public class EndlessTests : GameTest
         Random.InitState(7);
         Load();
         Engine.Run(1);
-        Assert.Equal(5, E.gemTime);
-        S.StartEndless();
+        Assert.Equal(5, endless.gemTime);
+        score.StartEndless();
         Engine.Run(1);
-        Assert.Equal(6.5f, E.creditsTime, 1);
+        Assert.Equal(6.5f, endless.creditsTime, 1);
         float y = 0;
         for (int b = 0; b < 4; b++)
         {
             if (b > 0)
             {
                 // into the break sector
-                Sector old = E.currentBlock[0];
-                P.transform.position = V(E.spawnLocation.y - 1);
+                Sector old = endless.currentBlock[0];
+                player.transform.position = V(endless.spawnLocation.y - 1);
                 Engine.Frame();
                 Assert.True(old == null);
-                Assert.True(P.breakMode);
+                Assert.True(player.breakMode);
             }
-            List<Sector> blk = E.currentBlock;
+            List<Sector> blk = endless.currentBlock;
             foreach (Sector s in blk)
             {
                 Assert.Equal(y, s.transform.position.y, 3);
                 y += s.endPos.localPosition.y;
             }
             y += 5;
-            Assert.Equal(y, E.spawnLocation.y, 3);
+            Assert.Equal(y, endless.spawnLocation.y, 3);
             if (b != 2) Assert.All(blk, s => Assert.Equal(b < 2 ? D.EASY : D.HARD, s.difficulty));
             Assert.Contains(blk, s => s.spawnCommon);
             if (b % 2 == 0) Assert.DoesNotContain(blk, s => s.spawnRare);
             Assert.Equal(b > 0, blk.Any(s => s.spawnGems));
             Assert.Equal(b > 0, blk.Any(s => s.spawnCredits));
-            if (b == 2) Assert.Equal(EndlessController.BLOCK_DIFFICULTY.MIX_EH, E.block_difficulty);
+            if (b == 2) Assert.Equal(EndlessController.BLOCK_DIFFICULTY.MIX_EH, endless.block_difficulty);
         }
     }
 
@@ -209,102 +209,102 @@ public class EndlessTests : GameTest
         Controller.c.endless_gem_time = 5;
         Controller.c.endless_credits_time = 9;
         Load();
-        var c0 = E.levelActivePowerups.OfType<CreditsPU>().Single();
-        E.SetupBlock();
+        var c0 = endless.levelActivePowerups.OfType<CreditsPU>().Single();
+        endless.SetupBlock();
         Engine.Run(0.05f);
-        Assert.DoesNotContain(c0, E.levelActivePowerups);
-        var g = E.levelActivePowerups.OfType<GemsPU>().Single();
-        var c = E.levelActivePowerups.OfType<CreditsPU>().Single();
+        Assert.DoesNotContain(c0, endless.levelActivePowerups);
+        var g = endless.levelActivePowerups.OfType<GemsPU>().Single();
+        var c = endless.levelActivePowerups.OfType<CreditsPU>().Single();
 
-        P.transform.position = g.transform.position;
+        player.transform.position = g.transform.position;
         Engine.Frame();
-        Assert.Equal(3, S.gems_collected);
-        Assert.True(E.GemPickupDisplay.is_showing);
-        Assert.Equal(0, E.gemTime + Controller.c.endless_gem_time);
+        Assert.Equal(3, score.gems_collected);
+        Assert.True(endless.GemPickupDisplay.is_showing);
+        Assert.Equal(0, endless.gemTime + Controller.c.endless_gem_time);
         Assert.True(g.collectPS.activeSelf);
         Assert.Equal(1, Played(g.enableFX2));
-        Assert.DoesNotContain(g, E.levelActivePowerups);
+        Assert.DoesNotContain(g, endless.levelActivePowerups);
 
-        var gemRect = E.GemPickupDisplay.GetComponent<RectTransform>();
+        var gemRect = endless.GemPickupDisplay.GetComponent<RectTransform>();
         float down = gemRect.rect.y - 40;
-        P.transform.position = c.transform.position;
+        player.transform.position = c.transform.position;
         Engine.Run(0.6f);
-        Assert.InRange(S.creditsEarned, 5, 30);
-        Assert.Equal("+" + S.creditsEarned, E.CreditsPickupDisplay.plus_text.GetComponent<TextMeshProUGUI>().text);
-        Assert.Equal(0, E.creditsTime + Controller.c.endless_credits_time);
+        Assert.InRange(score.creditsEarned, 5, 30);
+        Assert.Equal("+" + score.creditsEarned, endless.CreditsPickupDisplay.plus_text.GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal(0, endless.creditsTime + Controller.c.endless_credits_time);
         Assert.Equal(down, gemRect.anchoredPosition.y, 2);
         Assert.True(c.collectPS.activeSelf);
         Assert.Equal(1, Played(c.enableFX2));
-        Assert.DoesNotContain(c, E.levelActivePowerups);
+        Assert.DoesNotContain(c, endless.levelActivePowerups);
     }
 
     [Fact]
     public void DistanceAndCheckpoint()
     {
         Load();
-        S.StartEndless();
-        P.transform.position = V(70);
+        score.StartEndless();
+        player.transform.position = V(70);
         Engine.Run(0.05f);
-        Assert.Equal("65m", S.meters_text.text);
-        Assert.True(S.metersAlert);
-        Assert.Equal(77, S.meters_goal);
-        P.transform.position = V(78);
+        Assert.Equal("65m", score.meters_text.text);
+        Assert.True(score.metersAlert);
+        Assert.Equal(77, score.meters_goal);
+        player.transform.position = V(78);
         Engine.Run(0.05f);
-        Assert.Equal(85, S.meters_goal);
-        Assert.Equal(1, Played(S.meters_record_alert));
+        Assert.Equal(85, score.meters_goal);
+        Assert.Equal(1, Played(score.meters_record_alert));
         Vector3 cam = CustomCamera.cc.transform.position;
         Engine.Run(2.5f);
-        Assert.True(S.wrong_way_effects);
+        Assert.True(score.wrong_way_effects);
         Assert.NotEqual(cam, CustomCamera.cc.transform.position);
-        Assert.Equal(0.6f, P.skin_r.color.a, 2);
+        Assert.Equal(0.6f, player.skin_r.color.a, 2);
         Engine.Run(2);
-        Assert.Equal(0.4f, P.skin_r.color.a, 2);
-        Assert.False(P.dead);
-        Assert.True(Engine.RunUntil(() => P.dead, 2));
-        Assert.Equal(ScoreController.SCORE_TYPE.NONE, S.score_type);
+        Assert.Equal(0.4f, player.skin_r.color.a, 2);
+        Assert.False(player.dead);
+        Assert.True(Engine.RunUntil(() => player.dead, 2));
+        Assert.Equal(ScoreController.SCORE_TYPE.NONE, score.score_type);
     }
 
     [Fact]
     public void DeathInEndlessRevivesOffersThePanelOrEndsTheRun()
     {
         Load();
-        S.StartEndless();
+        score.StartEndless();
         var rev = Held<RevivePU>();
         Die(100);
-        Assert.Empty(E.playerInactivePowerups);
-        Assert.Contains(rev, E.playerActivePowerups);
-        Assert.True(P.breakMode && !P.dead && rev.gameObject.activeSelf);
+        Assert.Empty(endless.playerInactivePowerups);
+        Assert.Contains(rev, endless.playerActivePowerups);
+        Assert.True(player.breakMode && !player.dead && rev.gameObject.activeSelf);
         Engine.Run(1.2f);
-        Assert.False(P.breakMode);
+        Assert.False(player.breakMode);
 
         var server = PlayFabServer.Session;
         int ge = server.Currency["GE"], cr = server.Currency["CR"];
-        S.gems_collected = 4;
+        score.gems_collected = 4;
         Die(85);
-        Assert.True(E.rev_panel.enabled);
-        Assert.False(P.skin_r.enabled || P.rb2d.simulated || P.dead);
-        Assert.True(Engine.RunUntil(() => P.dead, 6));
+        Assert.True(endless.rev_panel.enabled);
+        Assert.False(player.skin_r.enabled || player.rb2d.simulated || player.dead);
+        Assert.True(Engine.RunUntil(() => player.dead, 6));
         Engine.Run(0.6f);
-        Assert.Equal(ScoreController.SCORE_TYPE.NONE, S.score_type);
+        Assert.Equal(ScoreController.SCORE_TYPE.NONE, score.score_type);
         Assert.Equal(80, server.GetStatistic("EndlessBoard"));
         Assert.Equal(80, server.GetStatistic("EndlessBoardAllTime"));
         Assert.Equal(ge + 4, server.Currency["GE"]);
-        Assert.Equal(cr + Mathf.RoundToInt(S.time * Storage.st.pd.vc_rewardPerSec), server.Currency["CR"]);
+        Assert.Equal(cr + Mathf.RoundToInt(score.time * Storage.st.pd.vc_rewardPerSec), server.Currency["CR"]);
         Assert.Equal(80, Controller.c.current_level.best_time);
-        Assert.Equal("80m", EP.record_text.text);
+        Assert.Equal("80m", endPanel.record_text.text);
         Assert.Single(Advertisement.StandInShown);
-        Assert.True(E != null);
+        Assert.True(endless != null);
 
         // revived already: the run ends, the record stays
-        E.Resart();
+        endless.Resart();
         Engine.Run(0.05f);
-        S.StartEndless();
-        S.hasRevived = true;
+        score.StartEndless();
+        score.hasRevived = true;
         Die(85);
-        Assert.False(E.rev_panel.enabled);
-        Assert.True(P.dead);
+        Assert.False(endless.rev_panel.enabled);
+        Assert.True(player.dead);
         Engine.Run(0.6f);
-        Assert.Equal("80m", EP.complete_text.text);
+        Assert.Equal("80m", endPanel.complete_text.text);
         Assert.Equal(80, Controller.c.current_level.best_time);
         Assert.Single(Advertisement.StandInShown);
     }
@@ -313,36 +313,36 @@ public class EndlessTests : GameTest
     public void StartFromPanelClearPowerUpsResartGetPowerUp()
     {
         Load();
-        Assert.Same(rare, E.GetPowerUp(PowerUp.POWERUP_TYPE.RARE));
-        Assert.Same(common, E.GetPowerUp(PowerUp.POWERUP_TYPE.COMMON));
-        var spawned = E.levelActivePowerups.ToList();
+        Assert.Same(rare, endless.GetPowerUp(PowerUp.POWERUP_TYPE.RARE));
+        Assert.Same(common, endless.GetPowerUp(PowerUp.POWERUP_TYPE.COMMON));
+        var spawned = endless.levelActivePowerups.ToList();
         Assert.NotEmpty(spawned);
-        E.ClearLevelPowerUps();
+        endless.ClearLevelPowerUps();
         Engine.Frame();
-        Assert.Empty(E.levelActivePowerups);
+        Assert.Empty(endless.levelActivePowerups);
         Assert.All(spawned, p => Assert.True(p == null));
 
         var boost = Held<BoostPU>();
         var rev = Held<RevivePU>();
-        E.StartFromPanel();
-        Assert.Equal(ScoreController.SCORE_TYPE.MEASURING, S.score_type);
-        Assert.True(P.boostMode && Controls.c.disabled && boost.gameObject.activeSelf);
-        Assert.Equal(30, P.rb2d.velocity.y);
-        Assert.Equal(new PowerUp[] { rev }, E.playerInactivePowerups);
-        Assert.Equal(new PowerUp[] { boost }, E.playerActivePowerups);
+        endless.StartFromPanel();
+        Assert.Equal(ScoreController.SCORE_TYPE.MEASURING, score.score_type);
+        Assert.True(player.boostMode && Controls.c.disabled && boost.gameObject.activeSelf);
+        Assert.Equal(30, player.rb2d.velocity.y);
+        Assert.Equal(new PowerUp[] { rev }, endless.playerInactivePowerups);
+        Assert.Equal(new PowerUp[] { boost }, endless.playerActivePowerups);
 
         // stops the revive's lift, keeps the list
         Die(100);
-        E.ClearActivePowerUps();
+        endless.ClearActivePowerUps();
         Engine.Run(1.5f);
-        Assert.True(P.breakMode);
-        Assert.Equal(new PowerUp[] { boost, rev }, E.playerActivePowerups);
+        Assert.True(player.breakMode);
+        Assert.Equal(new PowerUp[] { boost, rev }, endless.playerActivePowerups);
 
-        var old = E;
+        var old = endless;
         old.Resart();
         Engine.Run(0.05f);
         Assert.True(old == null);
-        Assert.Same(E, EndlessController.ec);
+        Assert.Same(endless, EndlessController.ec);
     }
 
     [Fact]
@@ -367,16 +367,16 @@ public class EndlessTests : GameTest
 
         for (int i = 0; i < 2; i++)
         {
-            P.transform.position = ms[1].transform.position;
+            player.transform.position = ms[1].transform.position;
             Engine.Frame();
-            P.transform.position = V(5);
+            player.transform.position = V(5);
             Engine.Frame();
         }
         Assert.True(ms[1].ps.activeSelf);
         Assert.Equal(1, Played(ms[1].soundFX));
 
         pf.endless_leaderboard.RemoveAt(9);
-        E.Resart();
+        endless.Resart();
         Engine.Run(0.05f);
         Assert.Empty(Object.FindObjectsOfType<EndlessPlayerMarker>());
     }
@@ -388,15 +388,15 @@ public class EndlessTests : GameTest
         Load();
         var ep = New<EndlessPanel>();
         ep.record_prefab = Pre<PlayerRecord>().gameObject;
-        EP.endless_panel = ep;
+        endPanel.endless_panel = ep;
         CreditsPanel.cp = New<CreditsPanel>();
         Assert.True(Engine.RunUntil(() => ep.has_around, 5));
         Assert.Equal(new[] { "7.", "8.", "9.", "10." }, ep.records.Select(r => r.rank.text));
         Assert.Equal("300m", ep.records[1].score.text);
 
-        S.meters = 120;
+        score.meters = 120;
         Controller.c.current_level.best_time = 150;
-        EP.ShowFinalPanel();
+        endPanel.ShowFinalPanel();
         Engine.Run(0.6f);
         Assert.Equal("120m", ep.score.text);
         Assert.Equal("150m", ep.best_score.text);

@@ -13,36 +13,36 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-    static T N<T>(string n = null) where T : Component => new GameObject(n ?? typeof(T).Name).AddComponent<T>();
-    static RectTransform R() => N<RectTransform>();
-    static TextMeshProUGUI Tx() => N<TextMeshProUGUI>();
+    static T New<T>(string n = null) where T : Component => new GameObject(n ?? typeof(T).Name).AddComponent<T>();
+    static RectTransform Box() => New<RectTransform>();
+    static TextMeshProUGUI Label() => New<TextMeshProUGUI>();
     static PlayerData Pd => Storage.st.pd;
     static PlayFabController Pf => PlayFabController.playfab_control;
     static CosmeticItem Cos(string id) => ShopItem.FindItem(id);
     static PlayFab.StandIn.Player Acc => PlayFabServer.Session;
-    static GameObject G() => new GameObject("g");
+    static GameObject Blank() => new GameObject("g");
 
-    static RectTransform Btn() { RectTransform r = R(); r.gameObject.AddComponent<EventTrigger>(); r.gameObject.AddComponent<SVGImage>(); return r; }
+    static RectTransform Btn() { RectTransform r = Box(); r.gameObject.AddComponent<EventTrigger>(); r.gameObject.AddComponent<SVGImage>(); return r; }
 
     static Popup Pop()
     {
-        Popup p = N<Image>("Popup").gameObject.AddComponent<Popup>();
-        p.title = Tx(); p.msg = Tx(); p.window = R(); p.loading_icon = R(); p.black_fade = N<Image>(); p.backImg = N<Image>(); p.fillImg = N<Image>();
+        Popup p = New<Image>("Popup").gameObject.AddComponent<Popup>();
+        p.title = Label(); p.msg = Label(); p.window = Box(); p.loading_icon = Box(); p.black_fade = New<Image>(); p.backImg = New<Image>(); p.fillImg = New<Image>();
         return p;
     }
 
     static Player Ship(bool preview)
     {
-        Player p = N<Player>("Rocket");
-        p.is_preview = preview; p.skin_r = p.gameObject.AddComponent<SVGRenderer>(); p.visuals = G();
+        Player p = New<Player>("Rocket");
+        p.is_preview = preview; p.skin_r = p.gameObject.AddComponent<SVGRenderer>(); p.visuals = Blank();
         p.visuals.transform.SetParent(p.transform);
         return p;
     }
 
     static ShopItem Tile(string id)
     {
-        ShopItem t = N<ShopItem>(id);
-        t.pf_item_id = id; t.highlight = G(); t.owned_mark = G(); t.equipped_mark = G();
+        ShopItem t = New<ShopItem>(id);
+        t.pf_item_id = id; t.highlight = Blank(); t.owned_mark = Blank(); t.equipped_mark = Blank();
         return t;
     }
 
@@ -55,8 +55,8 @@ public class ShopTests : GameTest
         sc.rocket = Ship(true).transform;
         sc.items = new List<ShopItem> { Tile("sk001"), (sc.selected_item = Tile("sk002")) };
         sc.shop_specific = new List<GameObject>();
-        CIPopup ci = sc.ci_popup = N<CIPopup>();
-        ci.content = R(); ci.buy_button = Btn(); ci.equip_button = Btn(); ci.item_price = Tx();
+        CIPopup ci = sc.ci_popup = New<CIPopup>();
+        ci.content = Box(); ci.buy_button = Btn(); ci.equip_button = Btn(); ci.item_price = Label();
         go.SetActive(true);
         Pop();
         Engine.Run(0.1f);
@@ -65,15 +65,15 @@ public class ShopTests : GameTest
 
     static RMItem Rm(Item i)
     {
-        RMItem r = N<RMItem>();
-        r.name = Tx(); r.price = Tx(); r.percentage = Tx(); r.fader = N<Image>(); r.Setup(i);
+        RMItem r = New<RMItem>();
+        r.name = Label(); r.price = Label(); r.percentage = Label(); r.fader = New<Image>(); r.Setup(i);
         return r;
     }
 
     static InfoBox IB()
     {
-        InfoBox ib = N<InfoBox>();
-        ib.title = Tx(); ib.msg = Tx(); ib.backing = N<SVGImage>(); ib.panel = R(); ib.confirm_button = R(); ib.decline_button = R();
+        InfoBox ib = New<InfoBox>();
+        ib.title = Label(); ib.msg = Label(); ib.backing = New<SVGImage>(); ib.panel = Box(); ib.confirm_button = Box(); ib.decline_button = Box();
         return ib;
     }
 
@@ -154,7 +154,7 @@ public class ShopTests : GameTest
         var sc = Shop();
         Player p = sc.rocket.GetComponent<Player>();
         Assert.Equal("tp001(Clone)", p.visuals.transform.GetChild(0).name);
-        sc.shop_specific.Add(N<TrailOptions>("tp002").gameObject);
+        sc.shop_specific.Add(New<TrailOptions>("tp002").gameObject);
         Cos("tp002").is_pack_exclusive = true;
         p.RemoveEquipped();
         Assert.Null(p.skin_r.vectorGraphics);
@@ -177,7 +177,7 @@ public class ShopTests : GameTest
         Assert.Equal("--", r.price.text);
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name != BootScene.Name && BootScene.LoginFinished(), 30));
 
-        N<ShopPopup>();
+        New<ShopPopup>();
         Popup pop = Pop();
         Rm(new Item { pf_item_id = "cb000", name = "1000" }).UpdateItemPrice();
         r = Rm(new Item { pf_item_id = "cb001", name = "6000" });
@@ -216,8 +216,8 @@ public class ShopTests : GameTest
     public void DoubleCreditsPurchaseTurnsOnDoubleCreditsAndAdsOff()
     {
         Assert.True(Boot());
-        DoubleCredits dc = N<DoubleCredits>();
-        dc.buy_button = G(); dc.owned_badge = G();
+        DoubleCredits dc = New<DoubleCredits>();
+        dc.buy_button = Blank(); dc.owned_badge = Blank();
         dc.owned_badge.SetActive(false);
         StandInStore.MarkNextPurchasePaid();
         Rm(new SingleItem { pf_item_id = "dc001" }).Purchase();
@@ -230,18 +230,18 @@ public class ShopTests : GameTest
     {
         Assert.True(Boot(false));
         InfoBox ib = IB();
-        TopBarMenu tbm = N<TopBarMenu>();
-        tbm.panels = new List<RectTransform> { R() };
-        N<Canvas>().gameObject.AddComponent<TopBar>().bundles_canvas = N<Canvas>();
-        BundlePanel bp = N<BundlePanel>();
-        bp.backing = N<SVGImage>(); bp.touchBlocker = N<Image>();
-        bp.panel = R(); bp.exitButton = R(); bp.nextButton = R(); bp.previousButton = R(); bp.notif_rect = R();
+        TopBarMenu tbm = New<TopBarMenu>();
+        tbm.panels = new List<RectTransform> { Box() };
+        New<Canvas>().gameObject.AddComponent<TopBar>().bundles_canvas = New<Canvas>();
+        BundlePanel bp = New<BundlePanel>();
+        bp.backing = New<SVGImage>(); bp.touchBlocker = New<Image>();
+        bp.panel = Box(); bp.exitButton = Box(); bp.nextButton = Box(); bp.previousButton = Box(); bp.notif_rect = Box();
         bp.notif_rect.localScale = Vector3.zero;
         bp.packs = new List<RMPack>();
         foreach (string id in new[] { "cb001", "gb001" })
         {
-            RMPack p = N<RMPack>();
-            p.pf_item_id = id; p.price = Tx(); p.content = R();
+            RMPack p = New<RMPack>();
+            p.pf_item_id = id; p.price = Label(); p.content = Box();
             bp.packs.Add(p);
         }
         Engine.Run(0.3f);
@@ -288,9 +288,9 @@ public class ShopTests : GameTest
     [Fact]
     public void LevelPackButtonShowsTitlePriceAndDescription()
     {
-        N<LocalizationController>();
-        BuyLevelPackButton b = R().gameObject.AddComponent<BuyLevelPackButton>();
-        b.title = Tx(); b.price = Tx(); b.desc = Tx(); b.transform.localScale = Vector3.zero;
+        New<LocalizationController>();
+        BuyLevelPackButton b = Box().gameObject.AddComponent<BuyLevelPackButton>();
+        b.title = Label(); b.price = Label(); b.desc = Label(); b.transform.localScale = Vector3.zero;
         var titles = new Dictionary<string, string> { { "lp001", "Portals I" }, { "lp002", "Portals II" }, { "lp021", "Magnets I" }, { "lp022", "Magnets II" } };
         foreach (var t in titles)
         {
@@ -311,8 +311,8 @@ public class ShopTests : GameTest
         Assert.True(Boot());
         Shop();
         Popup p = Popup.p;
-        UpgradePanel up = N<UpgradePanel>();
-        up.sliders = new List<Slider> { N<Slider>(), N<Slider>() };
+        UpgradePanel up = New<UpgradePanel>();
+        up.sliders = new List<Slider> { New<Slider>(), New<Slider>() };
 
         p.Open();
         Assert.True(p.popupActive && p.black_fade.enabled && p.title.text == "Purchasing...");
