@@ -57,12 +57,12 @@ public static class BootScene
 
         new GameObject("LoginPanel").AddComponent<LoginPanel>();
 
-        GameObject salmon = new GameObject("Intro");
-        salmon.AddComponent<SpriteRenderer>();
-        SalmonPirateIntro intro = salmon.AddComponent<SalmonPirateIntro>();
+        GameObject mascot = new GameObject("Intro");
+        mascot.AddComponent<SpriteRenderer>();
+        SalmonPirateIntro intro = mascot.AddComponent<SalmonPirateIntro>();
         intro.show_intro = showIntro;
-        intro.salmon_text = Title("SalmonText");
-        intro.pirate_text = Title("PirateText");
+        intro.salmon_text = Title("FirstTitle");
+        intro.pirate_text = Title("SecondTitle");
         intro.smug = new Sprite { name = "smug" };
         intro.angry = new Sprite { name = "angry" };
         intro.charge = Clip("charge");

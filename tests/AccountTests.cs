@@ -37,7 +37,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void IntroShowsTheSalmonAnswersIdleClicksAndStartsThePlayer()
+    public void IntroShowsTheMascotAnswersIdleClicksAndStartsThePlayer()
     {
         BootScene.Load(true);
         SalmonPirateIntro intro = Object.FindObjectOfType<SalmonPirateIntro>();
