@@ -9,7 +9,7 @@
 //   string TitleFile { get; set; }        the title JSON (default: <app folder>/PlayFab/title.json), read on first use and by Reset().
 //   void Reset()                          reload the title file, drop players and session, clear the queue,
 //                                         Reachable = true, ClockOffset = 0.
-//   int Pending { get; }                  answers waiting for delivery; int Pump() delivers those now (frames do it otherwise).
+//   int Pending { get; }                  answers waiting for delivery on a later frame.
 //   Player Session { get; }               the logged-in player (null before a login).
 //   IReadOnlyList<Player> Players { get; }
 //   Player FindPlayer(string playFabId), FindPlayerByDevice(string androidDeviceId), FindPlayerByFacebook(string facebookId)
@@ -23,7 +23,7 @@
 //   Currency (code -> balance, always CR and GE), CollectedRewards, ExploreStreak, ExploreNextGrant, GiftStreak, GiftNextGrant,
 //   AdDay, AdCount; GiveItem(itemId), HasItem(itemId), ItemIds(), SetStatistic(name, value, version = current),
 //   GetStatistic(name, version = current) -> int?.
-// Answers are queued and delivered in order on a later frame by a hidden "[PlayFab]" object; an exception thrown by a
+// Answers are queued and delivered in order on a later frame by the stand-ins' hidden runner; an exception thrown by a
 // callback is caught and logged. Calls other than the two logins throw when no player is logged in, as the SDK does.
 using System;
 using System.Collections.Generic;
@@ -150,25 +150,8 @@ namespace PlayFab.StandIn
         }
     }
 
-    /// <summary>The hidden persistent behaviour that delivers the server's answers, one frame after the call.</summary>
-    public sealed class PlayFabCallbackPump : MonoBehaviour
-    {
-        private void Update()
-        {
-            PlayFabServer.Deliver(Time.frameCount);
-        }
-    }
-
     public static partial class PlayFabServer
     {
-        private class Answer
-        {
-            public int Frame;
-            public Action Run;
-        }
-
-        private static readonly Queue<Answer> queue = new Queue<Answer>();
-        private static PlayFabCallbackPump pump;
         private static bool loaded;
         private static long order;
         private static int nextPlayerNumber;
@@ -207,27 +190,14 @@ namespace PlayFab.StandIn
 
         public static int Pending
         {
-            get { return queue.Count; }
+            get { return LaterRunner.Count("PlayFab"); }
         }
 
         public static void Reset()
         {
-            queue.Clear();
             Reachable = true;
             ClockOffset = TimeSpan.Zero;
             Load();
-        }
-
-        public static int Pump()
-        {
-            int n = queue.Count;
-            int done = 0;
-            while (done < n && queue.Count > 0)
-            {
-                queue.Dequeue().Run();
-                done++;
-            }
-            return done;
         }
 
         public static Player FindPlayer(string playFabId)
@@ -309,21 +279,7 @@ namespace PlayFab.StandIn
             {
                 throw new InvalidOperationException("Must be logged in to call this method");
             }
-            if (pump == null)
-            {
-                GameObject go = new GameObject("[PlayFab]");
-                UnityEngine.Object.DontDestroyOnLoad(go);
-                pump = go.AddComponent<PlayFabCallbackPump>();
-            }
-            queue.Enqueue(new Answer { Frame = Time.frameCount, Run = () => Respond(handler, onSuccess, onError) });
-        }
-
-        internal static void Deliver(int frame)
-        {
-            while (queue.Count > 0 && queue.Peek().Frame < frame)
-            {
-                queue.Dequeue().Run();
-            }
+            LaterRunner.Later("PlayFab", () => Respond(handler, onSuccess, onError));
         }
 
         private static void Respond<T>(Func<T> handler, Action<T> onSuccess, Action<PlayFabError> onError)
@@ -513,7 +469,7 @@ namespace PlayFab.StandIn
         private static void Load()
         {
             loaded = true;
-            queue.Clear();
+            LaterRunner.Clear("PlayFab");
             players.Clear();
             titleData.Clear();
             internalData.Clear();

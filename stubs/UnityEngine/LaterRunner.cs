@@ -16,6 +16,21 @@ namespace UnityEngine
             return runners.TryGetValue(name, out runner) && runner != null;
         }
 
+        /// <summary>How many answers the named runner still holds.</summary>
+        public static int Count(string name)
+        {
+            return Alive(name) ? runners[name].queue.Count : 0;
+        }
+
+        /// <summary>Drops what the named runner still holds.</summary>
+        public static void Clear(string name)
+        {
+            if (Alive(name))
+            {
+                runners[name].queue.Clear();
+            }
+        }
+
         public static void Later(string name, Action action)
         {
             if (!Alive(name))
