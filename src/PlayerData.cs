@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text.Json;
 using System.Text.Json.Serialization;
 
 /// <summary>
@@ -223,24 +222,13 @@ public class PlayerData
     /// </summary>
     public void UpdateAdTime(string json)
     {
-        try
+        Dictionary<string, object> ads = MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
+        object wait;
+        if (ads != null && ads.TryGetValue("adWaitTime", out wait))
         {
-            using (JsonDocument doc = JsonDocument.Parse(json))
-            {
-                JsonElement wait;
-                if (doc.RootElement.ValueKind == JsonValueKind.Object && doc.RootElement.TryGetProperty("adWaitTime", out wait))
-                {
-                    adWaitTime = wait.ValueKind == JsonValueKind.String
-                        ? float.Parse(wait.GetString(), System.Globalization.CultureInfo.InvariantCulture)
-                        : wait.GetSingle();
-                }
-            }
-            Save();
+            adWaitTime = Convert.ToSingle(wait, System.Globalization.CultureInfo.InvariantCulture);
         }
-        catch (Exception e)
-        {
-            UnityEngine.Debug.Log("advertisements title data not understood: " + e.Message);
-        }
+        Save();
     }
 
     private void Save()

@@ -69,6 +69,22 @@ public class Storage : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The app may be closed while paused, so the save is written then and when it quits.
+    /// </summary>
+    private void OnApplicationPause(bool paused)
+    {
+        if (paused)
+        {
+            Save();
+        }
+    }
+
+    private void OnApplicationQuit()
+    {
+        Save();
+    }
+
     private static string SavePath()
     {
         return Path.Combine(Application.persistentDataPath, "save.json");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text.Json;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
@@ -146,21 +145,7 @@ public class UnityIAPManager : MonoBehaviour, IStoreListener
     /// </summary>
     private static string Platform(string receipt)
     {
-        try
-        {
-            using (JsonDocument doc = JsonDocument.Parse(receipt))
-            {
-                JsonElement store;
-                if (doc.RootElement.TryGetProperty("Store", out store) && store.GetString() == "AppleAppStore")
-                {
-                    return "Apple";
-                }
-            }
-        }
-        catch (Exception ex)
-        {
-            print("receipt not understood: " + ex.Message);
-        }
-        return "Google";
+        Dictionary<string, object> keys = MiniJSON.Json.Deserialize(receipt) as Dictionary<string, object>;
+        return keys != null && keys.ContainsKey("Store") && keys["Store"] as string == "AppleAppStore" ? "Apple" : "Google";
     }
 }

@@ -71,6 +71,9 @@ public static class BootScene
         intro.annoy = Clip("annoy");
         intro.pop_pop = Clip("pop_pop");
         intro.bubbles = new GameObject("Bubbles").AddComponent<ParticleSystem>();
+        // The bubbles keep still until a click emits them.
+        ParticleSystem.MainModule bubbles = intro.bubbles.main;
+        bubbles.playOnAwake = false;
         intro.backing = new GameObject("Backing").AddComponent<SVGImage>();
         intro.gradient = new GameObject("Gradient").AddComponent<SVGImage>();
     }

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The start: plays the engine's part for the first scene, runs frames until the intro has handed
-/// over and the login chain has finished, then exits. `--intro` plays the full intro, `--offline`
+/// over and the login chain has finished, then quits the application (the save is written) and exits. `--intro` plays the full intro, `--offline`
 /// makes the game server unreachable.
 /// </summary>
 public static class Program
@@ -20,6 +20,7 @@ public static class Program
         PlayerData pd = Storage.st.pd;
         Debug.Log("scene: " + SceneManager.GetActiveScene().name + ", logged in: " + PlayFabController.playfab_control.logged_in
             + ", credits: " + pd.currency + ", gems: " + pd.gems + ", catalog sorted: " + VirtualCurrencyStore.vcs.catalogSorted);
+        Engine.Quit();
         return done ? 0 : 1;
     }
 }

@@ -54,6 +54,7 @@ public class AccountTests : GameTest
         Assert.Equal(Vector3.one, intro.pirate_text.localScale);
         Assert.True(intro.pirate_text.GetChild(0).gameObject.activeSelf);
         Assert.Equal(new[] { intro.charge, intro.under_water, intro.pop_pop }, played.Distinct());
+        Assert.False(intro.bubbles.IsAlive(true));
         Engine.MouseDown(intro.gameObject);
         Assert.Equal(intro.angry, sr.sprite);
         Assert.Contains(intro.annoy, played);
@@ -364,10 +365,7 @@ public class AccountTests : GameTest
     [Fact]
     public void LangPopupOpensAndClosesAndSetTextShowsTheCurrentLanguage()
     {
-        LangPopup popup = new GameObject("LangPopup").AddComponent<LangPopup>();
-        popup.title = new GameObject("Title").AddComponent<TextMeshProUGUI>();
-        popup.window = new GameObject("Window").AddComponent<RectTransform>();
-        popup.window.SetParent(popup.transform);
+        LangPopup popup = Fill(New<LangPopup>());
         popup.window.localScale = new Vector3(1, 0, 1);
         popup.gameObject.SetActive(false);
         popup.Open();
@@ -384,19 +382,9 @@ public class AccountTests : GameTest
         Assert.Equal(0f, popup.window.localScale.y);
 
         new GameObject("LocalizationController").AddComponent<LocalizationController>();
-        TextMeshProUGUI label = new GameObject("Label").AddComponent<TextMeshProUGUI>();
-        File.WriteAllText(Path.Combine(saveFolder, "Finnish.txt"), "Collect = Kerää\n");
-        string folder = LeanLocalization.PhrasesFolder;
-        try
-        {
-            LeanLocalization.PhrasesFolder = saveFolder;
-            LeanLocalization.CurrentLanguage = "Finnish";
-            LocalizationController.loc.SetText(label, LeanLocalization.GetTranslationText("Collect"));
-            Assert.Equal("Kerää", label.text);
-        }
-        finally
-        {
-            LeanLocalization.PhrasesFolder = folder;
-        }
+        TextMeshProUGUI label = New<TextMeshProUGUI>();
+        LeanLocalization.CurrentLanguage = "Finnish";
+        LocalizationController.loc.SetText(label, LeanLocalization.GetTranslationText("Collect"));
+        Assert.Equal("Kerää", label.text);
     }
 }

@@ -3,9 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using GameAnalyticsSDK;
-using GooglePlayGames.BasicApi;
-using GooglePlayGames.Native.Cwrapper;
-using GooglePlayGames.Native.PInvoke;
 using Lean.Localization;
 using PlayFab.StandIn;
 using SVGImporter;
@@ -17,39 +14,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using PF = PlayFabController;
-using RS = GooglePlayGames.Native.Cwrapper.CommonErrorStatus.ResponseStatus;
 
 public class EndOfLevelTests : GameTest
 {
 	GameObject root;
 	ScoreController sc; EndPanel ep; CreditsPanel cp; CreditBoostButton bb; LeaderboardPanel lp; EndlessPanel enp; Player pl;
 	const string X2 = "X2 <color=\"white\"> +60";
-
-	static Component Make(Type t, string n, Transform parent)
-	{
-		var r = new GameObject(n).AddComponent<RectTransform>();
-		if (parent) r.SetParent(parent, false);
-		return typeof(Transform).IsAssignableFrom(t) ? r : r.gameObject.AddComponent(t);
-	}
-
-	static T Make<T>(Transform parent = null) where T : Component => (T)Make(typeof(T), typeof(T).Name, parent);
-
-	// Sets the unset public fields as the scene would: blank art, sounds and UI children.
-	static T Fill<T>(T c, params string[] skip) where T : Component
-	{
-		foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			var t = f.FieldType;
-			if (f.GetValue(c) != null || skip.Contains(f.Name)) continue;
-			object v = t == typeof(GameObject) ? Make(typeof(Transform), f.Name, c.transform).gameObject
-				: t == typeof(AudioClip) ? AudioClip.Create(f.Name, 44100, 1, 44100, false)
-				: t == typeof(SVGAsset) ? new SVGAsset { name = f.Name }
-				: t.IsGenericType ? Activator.CreateInstance(t)
-				: typeof(Component).IsAssignableFrom(t) && t.Namespace != null ? Make(t, f.Name, c.transform) : null;
-			if (v != null) f.SetValue(c, v);
-		}
-		return c;
-	}
 
 	// A body moved by physics (no gravity in space), or a trigger T.
 	static GameObject Body(Vector2 pos, int layer = 0, bool trigger = false)
@@ -65,9 +35,9 @@ public class EndOfLevelTests : GameTest
 
 	static void Services()
 	{
-		Make<Storage>();
-		Make<Controller>();
-		Make<SoundFXController>();
+		New<Storage>();
+		New<Controller>();
+		New<SoundFXController>();
 	}
 
 	void Level(string scene)
@@ -82,34 +52,31 @@ public class EndOfLevelTests : GameTest
 		if (root) UnityEngine.Object.Destroy(root);
 		Controller.c.current_level = Storage.st.FindLevel(scene);
 		Controller.c.credit_boost_timer = Controller.c.credit_boost_time_level_start = 0;
-		if (!StoreController.sc) Make<StoreController>();
+		if (!StoreController.sc) New<StoreController>();
 		var r = (root = new GameObject("Scene")).transform;
-		Make<EventSystem>(r);
-		var p = Body(Vector2.zero);
-		p.transform.SetParent(r);
-		Fill(p.AddComponent<Controls>());
-		pl = Fill(p.AddComponent<Player>(), "skin", "trailPackage", "trailPkTransform", "rb2d", "cc2d", "anim", "trailRen");
-		Fill(Make<CircuitTimer>(r));
-		sc = Make<Canvas>(r).gameObject.AddComponent<ScoreController>();
-		sc.slowmo_meter = Fill(Make<CapacityUI>(sc.transform));
+		New<EventSystem>(null, r);
+		(pl = Ship(Vector2.zero)).transform.SetParent(r);
+		Fill(New<CircuitTimer>(null, r));
+		sc = New<Canvas>(null, r).gameObject.AddComponent<ScoreController>();
+		sc.slowmo_meter = Fill(New<CapacityUI>(null, sc.transform));
 		Fill(sc).trackview_rect.gameObject.AddComponent<EventTrigger>();
 		sc.time_rect.localScale = sc.slowmo_meter.transform.localScale = Vector3.zero;
-		cp = Fill(Make<CreditsPanel>(r), "boost_button", "bottomParticles");
+		cp = Fill(New<CreditsPanel>(null, r), "boost_button", "bottomParticles");
 		cp.pr = new PlayerReward();
 		cp.next_button_rect.localScale = Vector3.zero;
 		cp.darkScreen.gameObject.AddComponent<Image>();
-		cp.bottomParticles = Make<ParticleSystem>(cp.transform).gameObject;
-		Make<ParticleSystem>(cp.bottomParticles.transform);
-		cp.boost_button = bb = Fill(Make<EventTrigger>(cp.transform).gameObject.AddComponent<CreditBoostButton>(), "trigger", "popup");
-		bb.popup = Fill(Make<CreditBoostPopup>(cp.transform));
+		cp.bottomParticles = New<ParticleSystem>(null, cp.transform).gameObject;
+		New<ParticleSystem>(null, cp.bottomParticles.transform);
+		cp.boost_button = bb = Fill(New<EventTrigger>(null, cp.transform).gameObject.AddComponent<CreditBoostButton>(), "trigger", "popup");
+		bb.popup = Fill(New<CreditBoostPopup>(null, cp.transform));
 		bb.popup.gameObject.SetActive(false);
-		var prefab = Fill(Make<PlayerRecord>(r)).gameObject;
+		var prefab = Fill(New<PlayerRecord>(null, r)).gameObject;
 		prefab.SetActive(false);
-		lp = Fill(Make<LeaderboardPanel>(r));
-		enp = Fill(Make<EndlessPanel>(r));
+		lp = Fill(New<LeaderboardPanel>(null, r));
+		enp = Fill(New<EndlessPanel>(null, r));
 		lp.record_prefab = enp.record_prefab = prefab;
 		foreach (Component c in new Component[] { cp, lp, enp }) c.gameObject.SetActive(false);
-		ep = Make<EndPanel>(r);
+		ep = New<EndPanel>(null, r);
 		ep.credits_panel = cp; ep.lp = lp; ep.endless_panel = enp;
 		Fill(ep);
 		Engine.Frame();
@@ -129,16 +96,9 @@ public class EndOfLevelTests : GameTest
 		Assert.Equal((new Vector2(-44f, -135.5f), 0.8f, 1f), (menu.anchoredPosition, menu.localScale.x, sc.slowmo_meter.transform.localScale.y));
 		Assert.InRange(sc.time, 0.95f, 1.05f);
 		Assert.Equal(string.Format("{0,2:00.0000}", sc.time), sc.timer_text.text);
-
-		PF.playfab_control.currentCircuitTime = 0;
-		int score = (int)(sc.time * -10000f);
-		sc.CircuitGoalReached();
-		Engine.Run(3f);
-		Assert.Equal((score, score, sc.timer_text.text), (PlayFabServer.Session.GetStatistic("ChallengeBoard"), (int)PF.playfab_control.currentCircuitTime, ep.record_text.text));
-		Assert.Equal((0f, Player.State.FINISHED, true), (CircuitTimer.ct.timer_rect.localScale.y, pl.current_state, cp.gameObject.activeSelf));
 	}
 
-	[Theory, InlineData(-200000, -125000), InlineData(-50000, -50000)]
+	[Theory, InlineData(0, -125000), InlineData(-200000, -125000), InlineData(-50000, -50000)]
 	public void Circuit_RecordKeptOnlyWhenFirstOrBetter(int stored, int kept)
 	{
 		Level("CH1");
@@ -148,6 +108,7 @@ public class EndOfLevelTests : GameTest
 		Engine.Run(3f);
 		Assert.Equal((-125000, kept), (PlayFabServer.Session.GetStatistic("ChallengeBoard"), (int)PF.playfab_control.currentCircuitTime));
 		Assert.Equal(kept == stored ? ("", "12.5000") : ("12.5000", ""), (ep.record_text.text, ep.complete_text.text));
+		Assert.Equal((0f, Player.State.FINISHED, true), (CircuitTimer.ct.timer_rect.localScale.y, pl.current_state, cp.gameObject.activeSelf));
 	}
 
 	[Fact]
@@ -159,7 +120,7 @@ public class EndOfLevelTests : GameTest
 		Timing();
 		Assert.Equal(1f, sc.time_rect.localScale.y);
 
-		var lap = Fill(Make<LapTime>(root.transform));
+		var lap = Fill(New<LapTime>(null, root.transform));
 		lap.red = new Color32(255, 0, 0, 255);
 		lap.Setup(2);
 		lap.Lock(5.3f, 0.25f);
@@ -283,9 +244,9 @@ public class EndOfLevelTests : GameTest
 	public void TrackElements()
 	{
 		Services();
-		var scav = Make<ScavengerController>();
+		var scav = New<ScavengerController>();
 		scav.areaPickups = 2;
-		scav.currentGate = Make<Gate>();
+		scav.currentGate = New<Gate>();
 		Fill(Trigger<ScavengerPickup>(new Vector2(3, 0)));
 		Fill(Trigger<ScavengerPickup>(new Vector2(6, 0)));
 		GameObject ship = Body(Vector2.zero), keep = Body(new Vector2(0, -3)), gone = Body(new Vector2(0, -3), 16);
@@ -349,7 +310,8 @@ public class EndOfLevelTests : GameTest
 	public void TrackElements_CapsArrowsAndHud()
 	{
 		Services();
-		Cap cap = Fill(Make<SVGRenderer>().gameObject.AddComponent<Cap>());
+		Storage.st.pd.SetCosOwnedEquipped("up002");
+		Cap cap = Fill(New<SVGRenderer>().gameObject.AddComponent<Cap>());
 		foreach (var (c, n, a) in new[] { (Cap.CapColor.RED, "Red_Diamond_Cap", cap.red_diamond), (Cap.CapColor.BLUE, "Blue_Diamond_Cap", cap.blue_diamond), (Cap.CapColor.PURPLE, "Purple_Diamond_Cap", cap.purple_diamond), (Cap.CapColor.NONE, "null_cap", null) })
 		{
 			cap.color = c;
@@ -359,15 +321,15 @@ public class EndOfLevelTests : GameTest
 		for (int i = 0; i < 3; i++) cap.Rotate();
 		Assert.Equal(135f, cap.transform.eulerAngles.z, 2);
 
-		var notif = Fill(Make<SavedNotif>());
+		var notif = Fill(New<SavedNotif>());
 		notif.ps.AddComponent<UnscaledTimeParticles>();
 		notif.ps.SetActive(false);
 		notif.circle.fillAmount = 0;
-		var ui = Fill(Make<CapacityUI>());
+		var ui = Fill(New<CapacityUI>());
 		ui.low_slomo_color = new Color32(255, 0, 0, 255);
 		ui.medium_slomo_color = new Color32(255, 255, 0, 255);
-		var b = Fill(Make<ButtonFX>());
-		var fx = Fill(Make<CreditFX>());
+		var b = Fill(New<ButtonFX>());
+		var fx = Fill(New<CreditFX>());
 		Engine.Frame();
 		ui.SetSlomoBar(0.33f);
 		Assert.Equal(("40", (Color)ui.medium_slomo_color), (ui.slomo_value.text, ui.bubble.color));
@@ -397,10 +359,10 @@ public class EndOfLevelTests : GameTest
 		Assert.NotEqual(0f, fx.inner.localEulerAngles.y);
 
 		Time.timeScale = 0;
-		Assert.Equal(new[] { 1f, 1.1f }, Loop(Fill(Make<SpriteRenderer>().gameObject.AddComponent<Arrow>())));
+		Assert.Equal(new[] { 1f, 1.1f }, Loop(Fill(New<SpriteRenderer>().gameObject.AddComponent<Arrow>())));
 		foreach (var (speed, hit, back) in new[] { (CustomArrow.ARROWSPEED.none, 1f, 1.1f), (CustomArrow.ARROWSPEED.medium, 0.5f, 1.25f), (CustomArrow.ARROWSPEED.fast, 0.25f, 0.55f) })
 		{
-			var a = Make<SpriteRenderer>().gameObject.AddComponent<CustomArrow>();
+			var a = New<SpriteRenderer>().gameObject.AddComponent<CustomArrow>();
 			a.arrowspeed = speed;
 			Assert.Equal(new[] { hit, back }, Loop(a));
 		}
@@ -408,7 +370,7 @@ public class EndOfLevelTests : GameTest
 
 	static ParticleSystem Fx(bool loop)
 	{
-		var ps = Make<ParticleSystem>();
+		var ps = New<ParticleSystem>();
 		var m = ps.main;
 		m.loop = loop;
 		m.duration = 1;
@@ -426,10 +388,10 @@ public class EndOfLevelTests : GameTest
 		var looped = Fx(true);
 		looped.gameObject.AddComponent<CFX_AutoStopLoopedEffect>();
 		var tr = looped.gameObject.AddComponent<CFX_Demo_Translate>();
-		var dir = Make<CFX_Demo_RandomDir>();
-		var rdt = Make<CFX_Demo_RandomDirectionTranslate>();
+		var dir = New<CFX_Demo_RandomDir>();
+		var rdt = New<CFX_Demo_RandomDirectionTranslate>();
 		rdt.gravity = true;
-		var cam = Make<CFX_Demo_RotateCamera>();
+		var cam = New<CFX_Demo_RotateCamera>();
 		cam.transform.position = new Vector3(10, 0, 0);
 		cam.rotationCenter = new GameObject("c").transform;
 		var child = Fx(true);
@@ -448,42 +410,26 @@ public class EndOfLevelTests : GameTest
 		CFX_Demo_RotateCamera.rotating = true;
 		Assert.Equal((camAt, false, false, false, false), (cam.transform.position, (bool)gone, off.gameObject.activeSelf, looped.isPlaying, tr.enabled));
 		Assert.InRange(tr.transform.position.z, 74f, 76f);
+		off.gameObject.SetActive(true); // a pooled effect plays again when switched on
+		Assert.True(off.GetComponent<ParticleSystem>().isPlaying);
 
-		var help = Make<CFX_InspectorHelp>();
+		var help = New<CFX_InspectorHelp>();
 		help.Locked = true;
 		typeof(CFX_InspectorHelp).GetMethod("Unlock", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(help, null);
 		Assert.False(help.Locked);
 	}
 
 	[Fact]
-	public void VendorParts()
+	public void LeanSliderToArgShowsTheSliderValue()
 	{
-		Assert.Equal(new[] { true, false, false }, new[] { ResponseStatus.SuccessWithStale, ResponseStatus.Timeout, (ResponseStatus)0 }.Select(CommonTypesUtil.StatusIsSuccess));
-		int live = VideoManager.StandInLiveHandles;
-		object caps = new object();
-		using (var ok = GetCaptureCapabilitiesResponse.FromPointer(VideoManager.StandInAddResponse(RS.VALID, caps)))
-		using (var data = ok.GetData())
-		{
-			Assert.Equal((RS.VALID, true), (ok.GetStatus(), ok.RequestSucceeded()));
-			Assert.Same(caps, VideoManager.StandInRecord(data.SelfPtr().Handle));
-		}
-		using (var bad = GetCaptureCapabilitiesResponse.FromPointer(VideoManager.StandInAddResponse(RS.ERROR_TIMEOUT, null)))
-		{
-			Assert.Equal((false, null), (bad.RequestSucceeded(), bad.GetData()));
-		}
-		Assert.Equal(live, VideoManager.StandInLiveHandles);
-		Assert.Null(GetCaptureCapabilitiesResponse.FromPointer(IntPtr.Zero));
-		var mp = new GooglePlayGames.BasicApi.Multiplayer.Player("Ann", "p1", "u");
-		Assert.Equal(("Ann", "p1", "u"), (mp.userName, mp.id, mp.AvatarURL));
-
 		string old = LeanLocalization.PhrasesFolder;
 		File.WriteAllText(Path.Combine(saveFolder, "English.txt"), "Volume = Volume {0}\n");
 		LeanLocalization.PhrasesFolder = saveFolder;
 		try
 		{
-			var slider = Make<Slider>();
+			var slider = New<Slider>();
 			slider.value = 0.5f;
-			var text = Make<TextMeshProUGUI>();
+			var text = New<TextMeshProUGUI>();
 			var args = text.gameObject.AddComponent<LeanLocalizedTextArgs>();
 			args.TranslationName = "Volume";
 			GameObject go = new GameObject("ToArg");

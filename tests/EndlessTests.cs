@@ -25,31 +25,8 @@ public class EndlessTests : GameTest
 
     public EndlessTests() => Assert.True(Boot());
 
-    // Sets each unset public field as the scene would: blank art, empty lists, child objects (effects hidden).
-    static T Fill<T>(T c) where T : Component
-    {
-        foreach (var f in c.GetType().GetFields())
-        {
-            var t = f.FieldType;
-            if (f.IsStatic || f.GetValue(c) != null) continue;
-            object v = t == typeof(AudioClip) ? AudioClip.Create(f.Name, 44100, 1, 44100, false)
-                : t == typeof(SVGAsset) ? new SVGAsset() : t.IsGenericType ? System.Activator.CreateInstance(t) : null;
-            if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && t.Assembly != typeof(Player).Assembly)
-            {
-                var g = new GameObject(f.Name);
-                g.transform.SetParent(c.transform);
-                if (t == typeof(GameObject)) { g.AddComponent<ParticleSystem>(); g.SetActive(false); v = g; }
-                else v = t == typeof(Transform) ? g.transform : g.AddComponent(t);
-            }
-            if (v != null) f.SetValue(c, v);
-        }
-        return c;
-    }
-
     // a prefab: under the inactive holder
-    T Pre<T>() where T : Component => Fill(new GameObject(typeof(T).Name) { transform = { parent = hold.transform } }.AddComponent<T>());
-
-    static T New<T>() where T : Component => Fill(new GameObject(typeof(T).Name).AddComponent<T>());
+    T Pre<T>() where T : Component => Fill(New<T>(null, hold.transform));
 
     static C Trig<C>(Component o) where C : Collider2D { var c = o.gameObject.AddComponent<C>(); c.isTrigger = true; return c; }
 
@@ -67,9 +44,7 @@ public class EndlessTests : GameTest
 
     T Note<T>() where T : Component
     {
-        var g = new GameObject(typeof(T).Name);
-        g.AddComponent<RectTransform>();
-        T n = Fill(g.AddComponent<T>());
+        T n = Fill(New<T>());
         ((RectTransform)typeof(T).GetField("plus_text").GetValue(n)).gameObject.AddComponent<TextMeshProUGUI>();
         ((GameObject)typeof(T).GetField("ps").GetValue(n)).AddComponent<UnscaledTimeParticles>();
         return n;
@@ -80,23 +55,15 @@ public class EndlessTests : GameTest
     {
         hold = new GameObject("Prefabs");
         hold.SetActive(false);
-        var pg = new GameObject("Player");
-        player = pg.AddComponent<Player>();
-        player.rb2d = pg.AddComponent<Rigidbody2D>();
-        player.rb2d.gravityScale = 0;
-        player.cc2d = pg.AddComponent<CircleCollider2D>();
-        Fill(pg.AddComponent<Controls>());
-        player.visuals = pg;
-        Fill(player);
-        pg.transform.position = V(5);
+        player = Ship(V(5));
         new GameObject("Camera").AddComponent<CustomCamera>();
-        New<CircuitTimer>();
-        New<StoreController>();
-        endPanel = New<EndPanel>();
+        Fill(New<CircuitTimer>());
+        Fill(New<StoreController>());
+        endPanel = Fill(New<EndPanel>());
         var hud = new GameObject("HUD");
         hud.AddComponent<Canvas>();
         score = Fill(hud.AddComponent<ScoreController>());
-        score.slowmo_meter = New<CapacityUI>();
+        score.slowmo_meter = Fill(New<CapacityUI>());
         var brk = Sec<BreakSector>(D.EASY, 5);
         var box = Trig<BoxCollider2D>(brk);
         box.size = new Vector2(8, 5);
@@ -121,7 +88,7 @@ public class EndlessTests : GameTest
         endless.credit_pickup = creds;
         endless.GemPickupDisplay = Note<GemNotification>();
         endless.CreditsPickupDisplay = Note<CreditNotification>();
-        endless.rev_panel = New<RevivePanel>();
+        endless.rev_panel = Fill(New<RevivePanel>());
         endless.rev_panel.enabled = false;
         endless.best_daily_prefab = marker.gameObject;
         endless.blockSize = 3;
@@ -141,7 +108,7 @@ public class EndlessTests : GameTest
 
     T Held<T>() where T : PowerUp
     {
-        T p = New<T>();
+        T p = Fill(New<T>());
         p.gameObject.SetActive(false);
         endless.playerInactivePowerups.Add(p);
         return p;
@@ -386,10 +353,10 @@ public class EndlessTests : GameTest
     {
         PlayFabServer.Session.SetStatistic("EndlessBoard", 300);
         Load();
-        var ep = New<EndlessPanel>();
+        var ep = Fill(New<EndlessPanel>());
         ep.record_prefab = Pre<PlayerRecord>().gameObject;
         endPanel.endless_panel = ep;
-        CreditsPanel.cp = New<CreditsPanel>();
+        CreditsPanel.cp = Fill(New<CreditsPanel>());
         Assert.True(Engine.RunUntil(() => ep.has_around, 5));
         Assert.Equal(new[] { "7.", "8.", "9.", "10." }, ep.records.Select(r => r.rank.text));
         Assert.Equal("300m", ep.records[1].score.text);

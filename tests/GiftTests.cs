@@ -12,43 +12,16 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Issue 7, jobs 5-9: daily ad, gift button, explore, player rewards, missions.</summary>
+/// <summary>Daily ad, gift button, explore, player rewards, missions.</summary>
 public class GiftTests : GameTest
 {
-    private readonly string phrases = LeanLocalization.PhrasesFolder;
-
-    public override void Dispose()
-    {
-        LeanLocalization.PhrasesFolder = phrases;
-        base.Dispose();
-    }
-
-    private static T New<T>() where T : Component
-    {
-        return new GameObject(typeof(T).Name).AddComponent<T>();
-    }
-
     private static string Scene => SceneManager.GetActiveScene().name;
 
     private static (int, int) Balance => (PlayFabServer.Session.Currency["CR"], PlayFabServer.Session.Currency["GE"]);
 
-    private static DailyAd NewDailyAd()
-    {
-        DailyAd ad = New<DailyAd>();
-        ad.AdGraphic = New<SVGImage>();
-        ad.cover = New<SVGImage>();
-        ad.et = ad.gameObject.AddComponent<EventTrigger>();
-        ad.amountWatched = New<TextMeshProUGUI>();
-        return ad;
-    }
+    private static DailyAd NewDailyAd() => Fill(New<DailyAd>());
 
-    private static GiftButton NewGiftButton()
-    {
-        GiftButton gb = New<GiftButton>();
-        gb.gift_image = New<RectTransform>();
-        gb.text = New<TextMeshProUGUI>();
-        return gb;
-    }
+    private static GiftButton NewGiftButton() => Fill(New<GiftButton>());
 
     /// <summary>The due time of the player's explore gift on the server, read by the client.</summary>
     private static void ExploreDueIn(double seconds)
@@ -74,38 +47,15 @@ public class GiftTests : GameTest
         Engine.Frame();
         ExploreScene s = new ExploreScene();
         New<CustomCamera>();
-        GameObject ship = new GameObject("Rocket");
-        ship.AddComponent<AudioSource>();
-        ship.AddComponent<Rigidbody2D>().gravityScale = 0;
-        ship.AddComponent<CircleCollider2D>();
-        Player player = ship.AddComponent<Player>();
-        player.skin_r = ship.AddComponent<SVGRenderer>();
-        player.visuals = new GameObject("Visuals");
-        player.visuals.transform.SetParent(ship.transform);
-        s.rocket = ship.AddComponent<ExploreRocket>();
+        Player player = Ship(Vector2.zero);
+        player.gameObject.AddComponent<AudioSource>();
+        s.rocket = player.gameObject.AddComponent<ExploreRocket>();
         s.rocket.stars_ps = new GameObject("Stars");
         s.rocket.stars_ps.SetActive(false);
         s.rocket.planet = NewPlanet(false).gameObject;
-        s.gp = New<GiftPanel>();
-        s.gp.reward_backing = New<RectTransform>();
-        s.gp.gemImage = New<RectTransform>();
-        s.gp.creditImage = New<RectTransform>();
-        s.gp.TwoTimesButton = New<RectTransform>();
-        s.gp.nextButton = New<RectTransform>();
-        s.gp.gift_image = New<RectTransform>();
-        s.gp.gradient = New<SVGImage>();
-        s.gp.border = New<SVGImage>();
-        s.gp.backing = New<SVGImage>();
+        s.gp = Fill(New<GiftPanel>());
         s.gp.backing.enabled = false;
-        s.gp.creditValue = New<TextMeshProUGUI>();
-        s.gp.gemValue = New<TextMeshProUGUI>();
-        s.gp.xplode = new GameObject("Xplode");
-        s.gp.xplode.SetActive(false);
-        s.gp.expandSFX = AudioClip.Create("expand", 44100, 1, 44100, false);
-        s.gp.xplodeSFX = AudioClip.Create("xplode", 44100, 1, 44100, false);
-        s.gp.preXplodeSFX = AudioClip.Create("preXplode", 44100, 1, 44100, false);
-        s.ec = New<ExploreController>();
-        s.ec.time_remaining_text = New<TextMeshProUGUI>();
+        s.ec = Fill(New<ExploreController>());
         s.ec.rocket = s.rocket;
         s.canvas = New<ExploreCanvas>();
         s.rewards = New<ExploreRewards>();
@@ -213,13 +163,7 @@ public class GiftTests : GameTest
     {
         Assert.True(Boot(false));
         GiftButton gb = NewGiftButton();
-        InfoBox ib = New<InfoBox>();
-        ib.title = New<TextMeshProUGUI>();
-        ib.msg = New<TextMeshProUGUI>();
-        ib.backing = New<SVGImage>();
-        ib.panel = New<RectTransform>();
-        ib.confirm_button = New<RectTransform>();
-        ib.decline_button = New<RectTransform>();
+        InfoBox ib = Fill(New<InfoBox>());
         Engine.Frame();
         Assert.Equal("Searching...", gb.text.text);
 
@@ -264,6 +208,8 @@ public class GiftTests : GameTest
         Assert.Equal("LevelSelect", Scene);
         Assert.Equal("Classic 1", Controller.c.previous_level.display_name);
         Assert.False(Storage.st.pd.initialPlay);
+        Engine.Pause(true); // the app may be closed now: the cleared first-play flag is saved
+        Assert.Contains("\"initialPlay\": false", File.ReadAllText(Path.Combine(saveFolder, "save.json")));
         LoadExplore("BA2").canvas.LoadMenu();
         Engine.Frame();
         Assert.Equal("Menu", Scene);
@@ -272,11 +218,6 @@ public class GiftTests : GameTest
     [Fact]
     public void ExploreCountdownInThreeLanguagesFailedCollectAndPlanet()
     {
-        Directory.CreateDirectory(Path.Combine(saveFolder, "phrases"));
-        File.Copy(Path.Combine(phrases, "English.txt"), Path.Combine(saveFolder, "phrases", "English.txt"));
-        File.WriteAllText(Path.Combine(saveFolder, "phrases", "Finnish.txt"), "Arriving in = Saapuu#kuluttua\n");
-        File.WriteAllText(Path.Combine(saveFolder, "phrases", "Chinese.txt"), "Arriving in = 将在#后到达\n");
-        LeanLocalization.PhrasesFolder = Path.Combine(saveFolder, "phrases");
         Assert.True(Boot());
         ExploreDueIn(4.5);
         ExploreScene s = LoadExplore("Menu");

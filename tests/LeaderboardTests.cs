@@ -17,24 +17,17 @@ using Account = PlayFab.StandIn.Player;
 
 public class LeaderboardTests : GameTest
 {
-    static T Add<T>(string n, Component parent = null) where T : Component
-    {
-        RectTransform t = new GameObject(n).AddComponent<RectTransform>();
-        if (parent != null) t.SetParent(parent.transform);
-        return t.GetComponent<T>() ?? t.gameObject.AddComponent<T>();
-    }
-
     // The row prefab (texts, hidden photo and avatar), kept in an inactive holder as an asset.
     static GameObject Row()
     {
         Transform assets = new GameObject("Assets").transform;
         assets.gameObject.SetActive(false);
-        PlayerRecord r = Add<PlayerRecord>("Record", assets);
-        r.rank = Add<TextMeshProUGUI>("Rank", r);
-        r.player_name = Add<TextMeshProUGUI>("Name", r);
-        r.score = Add<TextMeshProUGUI>("Score", r);
-        r.profile_pic = Add<RawImage>("Photo", r);
-        r.custom_pic = Add<SVGImage>("Avatar", r);
+        PlayerRecord r = New<PlayerRecord>("Record", assets);
+        r.rank = New<TextMeshProUGUI>("Rank", r);
+        r.player_name = New<TextMeshProUGUI>("Name", r);
+        r.score = New<TextMeshProUGUI>("Score", r);
+        r.profile_pic = New<RawImage>("Photo", r);
+        r.custom_pic = New<SVGImage>("Avatar", r);
         r.profile_pic.gameObject.SetActive(false);
         r.custom_pic.gameObject.SetActive(false);
         return r.gameObject;
@@ -43,14 +36,14 @@ public class LeaderboardTests : GameTest
     // The canvas as the scene holds it.
     static T Canvas<T>() where T : MonoBehaviour
     {
-        T c = Add<T>(typeof(T).Name);
+        T c = New<T>(typeof(T).Name);
         dynamic d = c;
         d.record_prefab = Row();
-        d.time_remaining = Add<TextMeshProUGUI>("Time", c);
-        d.border = Add<SVGImage>("Border", c);
-        d.gradient = Add<SVGImage>("Gradient", c);
-        d.facebook_invite_button = Add<RectTransform>("Invite", c);
-        d.loading_icon = Add<RectTransform>("Loading", c);
+        d.time_remaining = New<TextMeshProUGUI>("Time", c);
+        d.border = New<SVGImage>("Border", c);
+        d.gradient = New<SVGImage>("Gradient", c);
+        d.facebook_invite_button = New<RectTransform>("Invite", c);
+        d.loading_icon = New<RectTransform>("Loading", c);
         d.records = new List<PlayerRecord>();
         return c;
     }
@@ -87,7 +80,7 @@ public class LeaderboardTests : GameTest
         Account me = Me();
         me.SetStatistic("ChallengeBoard", -240000);
         string png = Path.Combine(saveFolder, "me.png");
-        File.WriteAllBytes(png, new byte[] { 0x89, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 180, 0, 0, 0, 180 });
+        File.WriteAllBytes(png, new byte[] { 0x89, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 90, 0, 0, 0, 90 });
         me.AvatarUrl = new Uri(png).AbsoluteUri;
         pf.LoginWithFacebook(FB.StandIn.Token, false); // the account keeps this Facebook token...
         Engine.Run(0.3f);
@@ -95,7 +88,7 @@ public class LeaderboardTests : GameTest
         Assert.Equal(0, pf.currentCircuitTime);
 
         ChallengeCanvas cc = Canvas<ChallengeCanvas>();
-        cc.scrollbar = Add<Scrollbar>("Scrollbar", cc);
+        cc.scrollbar = New<Scrollbar>("Scrollbar", cc);
         Engine.Run(0.5f);
         Assert.Equal(-240000, pf.currentCircuitTime);
         List<string> top = Shown(cc.records);
@@ -104,7 +97,7 @@ public class LeaderboardTests : GameTest
         Assert.Equal("13. Hugo 37.7700", top[12]);
         Assert.Same(Controller.c.default_avatar, cc.records[0].custom_pic.vectorGraphics);
         Assert.True(cc.records[0].custom_pic.gameObject.activeSelf);
-        Assert.Equal(180, cc.records[1].profile_pic.texture.width);
+        Assert.Equal(90, cc.records[1].profile_pic.texture.width);
         Assert.True(cc.records[1].profile_pic.gameObject.activeSelf);
         Assert.Equal(0f, cc.loading_icon.localScale.x);
         int left = Countdown(cc.time_remaining);
@@ -137,7 +130,7 @@ public class LeaderboardTests : GameTest
         PlayFabServer.SetTitleData("challengeSceneName", "3");
         Assert.True(Boot());
         ChallengeCanvas cc = Canvas<ChallengeCanvas>();
-        cc.scrollbar = Add<Scrollbar>("Scrollbar", cc);
+        cc.scrollbar = New<Scrollbar>("Scrollbar", cc);
         Engine.Run(0.3f);
         FB.StandIn.NextRequestRecipients = new List<string> { "200000000000011", "200000000000012" };
         cc.InviteFacebookFriends();
@@ -239,12 +232,12 @@ public class LeaderboardTests : GameTest
 
     static ChallengeButton Button()
     {
-        ChallengeButton b = Add<ChallengeButton>("ChallengeButton");
-        b.notificaton_text = Add<TextMeshProUGUI>("Notif", b);
-        b.border_image = Add<SVGImage>("Border", b);
-        b.gradient_image = Add<SVGImage>("Gradient", b);
-        b.trophy_image = Add<SVGImage>("Trophy", b);
-        b.notif_image = Add<SVGImage>("NotifImage", b);
+        ChallengeButton b = New<ChallengeButton>("ChallengeButton");
+        b.notificaton_text = New<TextMeshProUGUI>("Notif", b);
+        b.border_image = New<SVGImage>("Border", b);
+        b.gradient_image = New<SVGImage>("Gradient", b);
+        b.trophy_image = New<SVGImage>("Trophy", b);
+        b.notif_image = New<SVGImage>("NotifImage", b);
         foreach (SVGImage i in new[] { b.border_image, b.gradient_image, b.trophy_image, b.notif_image })
         {
             i.color = new Color(1f, 1f, 1f, 0f);
@@ -257,12 +250,12 @@ public class LeaderboardTests : GameTest
     {
         Assert.True(Boot());
         PlayFabController pf = PlayFabController.playfab_control;
-        EndPanel ep = Add<EndPanel>("EndPanel");
-        ep.lp = Add<LeaderboardPanel>("LeaderboardPanel", ep);
+        EndPanel ep = New<EndPanel>("EndPanel");
+        ep.lp = New<LeaderboardPanel>("LeaderboardPanel", ep);
         ep.lp.record_prefab = Row();
         ep.lp.record_parent = ep.lp.transform;
         ep.lp.records = new List<PlayerRecord>();
-        ep.lp.retry_button = Add<RectTransform>("Retry", ep.lp);
+        ep.lp.retry_button = New<RectTransform>("Retry", ep.lp);
         EventTrigger trigger = ep.lp.retry_button.gameObject.AddComponent<EventTrigger>();
         SVGImage image = ep.lp.retry_button.gameObject.AddComponent<SVGImage>();
 

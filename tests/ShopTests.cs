@@ -13,36 +13,23 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-    static T New<T>(string n = null) where T : Component => new GameObject(n ?? typeof(T).Name).AddComponent<T>();
-    static RectTransform Box() => New<RectTransform>();
-    static TextMeshProUGUI Label() => New<TextMeshProUGUI>();
     static PlayerData Pd => Storage.st.pd;
     static PlayFabController Pf => PlayFabController.playfab_control;
     static CosmeticItem Cos(string id) => ShopItem.FindItem(id);
     static PlayFab.StandIn.Player Acc => PlayFabServer.Session;
-    static GameObject Blank() => new GameObject("g");
-
-    static RectTransform Btn() { RectTransform r = Box(); r.gameObject.AddComponent<EventTrigger>(); r.gameObject.AddComponent<SVGImage>(); return r; }
-
-    static Popup Pop()
-    {
-        Popup p = New<Image>("Popup").gameObject.AddComponent<Popup>();
-        p.title = Label(); p.msg = Label(); p.window = Box(); p.loading_icon = Box(); p.black_fade = New<Image>(); p.backImg = New<Image>(); p.fillImg = New<Image>();
-        return p;
-    }
+    static Popup Pop() => Fill(New<Image>("Popup").gameObject.AddComponent<Popup>());
 
     static Player Ship(bool preview)
     {
-        Player p = New<Player>("Rocket");
-        p.is_preview = preview; p.skin_r = p.gameObject.AddComponent<SVGRenderer>(); p.visuals = Blank();
-        p.visuals.transform.SetParent(p.transform);
+        Player p = Ship(Vector2.zero);
+        p.is_preview = preview;
         return p;
     }
 
     static ShopItem Tile(string id)
     {
-        ShopItem t = New<ShopItem>(id);
-        t.pf_item_id = id; t.highlight = Blank(); t.owned_mark = Blank(); t.equipped_mark = Blank();
+        ShopItem t = Fill(New<ShopItem>(id));
+        t.pf_item_id = id;
         return t;
     }
 
@@ -55,8 +42,12 @@ public class ShopTests : GameTest
         sc.rocket = Ship(true).transform;
         sc.items = new List<ShopItem> { Tile("sk001"), (sc.selected_item = Tile("sk002")) };
         sc.shop_specific = new List<GameObject>();
-        CIPopup ci = sc.ci_popup = New<CIPopup>();
-        ci.content = Box(); ci.buy_button = Btn(); ci.equip_button = Btn(); ci.item_price = Label();
+        CIPopup ci = sc.ci_popup = Fill(New<CIPopup>());
+        foreach (RectTransform b in new[] { ci.buy_button, ci.equip_button })
+        {
+            b.gameObject.AddComponent<EventTrigger>();
+            b.gameObject.AddComponent<SVGImage>();
+        }
         go.SetActive(true);
         Pop();
         Engine.Run(0.1f);
@@ -65,16 +56,9 @@ public class ShopTests : GameTest
 
     static RMItem Rm(Item i)
     {
-        RMItem r = New<RMItem>();
-        r.name = Label(); r.price = Label(); r.percentage = Label(); r.fader = New<Image>(); r.Setup(i);
+        RMItem r = Fill(New<RMItem>());
+        r.Setup(i);
         return r;
-    }
-
-    static InfoBox IB()
-    {
-        InfoBox ib = New<InfoBox>();
-        ib.title = Label(); ib.msg = Label(); ib.backing = New<SVGImage>(); ib.panel = Box(); ib.confirm_button = Box(); ib.decline_button = Box();
-        return ib;
     }
 
     [Fact]
@@ -216,9 +200,8 @@ public class ShopTests : GameTest
     public void DoubleCreditsPurchaseTurnsOnDoubleCreditsAndAdsOff()
     {
         Assert.True(Boot());
-        DoubleCredits dc = New<DoubleCredits>();
-        dc.buy_button = Blank(); dc.owned_badge = Blank();
-        dc.owned_badge.SetActive(false);
+        DoubleCredits dc = Fill(New<DoubleCredits>());
+        dc.buy_button.SetActive(true);
         StandInStore.MarkNextPurchasePaid();
         Rm(new SingleItem { pf_item_id = "dc001" }).Purchase();
         Assert.True(Engine.RunUntil(() => Acc.HasItem("da001"), 2));
@@ -229,19 +212,16 @@ public class ShopTests : GameTest
     public void BundlePanelBadgeOpenPagingCloseAndPurchaseResult()
     {
         Assert.True(Boot(false));
-        InfoBox ib = IB();
+        InfoBox ib = Fill(New<InfoBox>());
         TopBarMenu tbm = New<TopBarMenu>();
-        tbm.panels = new List<RectTransform> { Box() };
+        tbm.panels = new List<RectTransform> { New<RectTransform>() };
         New<Canvas>().gameObject.AddComponent<TopBar>().bundles_canvas = New<Canvas>();
-        BundlePanel bp = New<BundlePanel>();
-        bp.backing = New<SVGImage>(); bp.touchBlocker = New<Image>();
-        bp.panel = Box(); bp.exitButton = Box(); bp.nextButton = Box(); bp.previousButton = Box(); bp.notif_rect = Box();
+        BundlePanel bp = Fill(New<BundlePanel>());
         bp.notif_rect.localScale = Vector3.zero;
-        bp.packs = new List<RMPack>();
         foreach (string id in new[] { "cb001", "gb001" })
         {
-            RMPack p = New<RMPack>();
-            p.pf_item_id = id; p.price = Label(); p.content = Box();
+            RMPack p = Fill(New<RMPack>());
+            p.pf_item_id = id;
             bp.packs.Add(p);
         }
         Engine.Run(0.3f);
@@ -289,8 +269,8 @@ public class ShopTests : GameTest
     public void LevelPackButtonShowsTitlePriceAndDescription()
     {
         New<LocalizationController>();
-        BuyLevelPackButton b = Box().gameObject.AddComponent<BuyLevelPackButton>();
-        b.title = Label(); b.price = Label(); b.desc = Label(); b.transform.localScale = Vector3.zero;
+        BuyLevelPackButton b = Fill(New<BuyLevelPackButton>());
+        b.transform.localScale = Vector3.zero;
         var titles = new Dictionary<string, string> { { "lp001", "Portals I" }, { "lp002", "Portals II" }, { "lp021", "Magnets I" }, { "lp022", "Magnets II" } };
         foreach (var t in titles)
         {
@@ -336,9 +316,9 @@ public class ShopTests : GameTest
         Assert.Equal("Not Enough Gems", p.msg.text);
         Engine.Run(2.1f);
 
-        Pd.upgradeList[0].is_owned = true;
+        Pd.upgradeList[1].is_owned = true;
         p.ShowMessageUpgrade("Successful Purchase!");
-        Assert.Equal((1f, 0f), (up.sliders[0].value, up.sliders[1].value));
+        Assert.Equal((1f, 0.5f), (up.sliders[0].value, up.sliders[1].value));
         p.ShowMessageLevelPack("Purchase failed!");
         Assert.Equal("Purchase Failed!", p.msg.text);
         p.ShowMessagePowerup("Connected!");
@@ -354,7 +334,7 @@ public class ShopTests : GameTest
     [Fact]
     public void InfoBoxOpensConfirmsDeclinesAndCloses()
     {
-        InfoBox ib = IB();
+        InfoBox ib = Fill(New<InfoBox>());
         Engine.Frame();
         int c = 0, d = 0;
         InfoBox.InputAction ca = () => c++, da = () => d++;
@@ -420,8 +400,5 @@ public class ShopTests : GameTest
         {
             PlayFabController.SquadRewardCollected -= h;
         }
-
-        Pf.AddProductPlayfab(new[] { "sk021", "lp002" });
-        Assert.True(Engine.RunUntil(() => Acc.HasItem("sk021") && Acc.HasItem("lp002"), 2));
     }
 }

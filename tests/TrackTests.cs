@@ -14,10 +14,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Issue 5, jobs 1-4: cannons, sliding and dying, failing and finishing a track. Each level scene is
-/// built as the scene holds it: the player (with its controls), the HUD's ScoreController and the end panel.
-/// Nothing in the project writes the SLIDING_* states (no collision code exists in the first commit or
-/// the stand-in physics), so the tests write Player.current_state, the public field Cannon also writes.
+/// Cannons, sliding and dying, failing and finishing a track. Each level scene is built as the scene
+/// holds it: the player (with its controls), the HUD's ScoreController and the end panel.
 /// </summary>
 public class TrackTests : GameTest
 {
@@ -31,55 +29,35 @@ public class TrackTests : GameTest
     static List<AudioClip> Played => SoundFXController.s.source.StandInPlayed;
     static string Active => SceneManager.GetActiveScene().name;
 
-    static T UI<T>(string n) where T : Component
-    {
-        GameObject g = new GameObject(n);
-        g.AddComponent<RectTransform>();
-        return g.GetComponent<T>() ?? g.AddComponent<T>();
-    }
-
     void Scene()
     {
         builds++;
-        GameObject go = new GameObject("Player");
-        go.AddComponent<Rigidbody2D>().gravityScale = 0;
-        go.AddComponent<Animator>();
-        go.AddComponent<CircleCollider2D>();
-        Controls ctl = go.AddComponent<Controls>();
-        ctl.aim = new GameObject("Aim");
-        ctl.holdFX = new GameObject("HoldFX").AddComponent<ParticleSystem>();
-        player = go.AddComponent<Player>();
-        player.visuals = new GameObject("Visuals");
-        player.visuals.transform.SetParent(go.transform);
-        player.skin_r = player.visuals.AddComponent<SVGRenderer>();
-        player.releaseFX = new GameObject("ReleaseFX");
-        player.deathFX = new GameObject("DeathFX");
+        player = Ship(Vector2.zero);
         player.shotSFX = Clip("shot");
         player.death_sfx = Clip("death");
-        player.ray_layer_mask = 1 << 8;
 
         GameObject hud = new GameObject("HUD");
         hud.AddComponent<Canvas>();
         score = hud.AddComponent<ScoreController>();
         score.fade_canvas = new GameObject("Fade").AddComponent<Canvas>();
-        score.trackview_rect = UI<RectTransform>("TrackView");
-        score.meters_rect = UI<RectTransform>("Meters");
-        score.menu_button = UI<SVGImage>("MenuButton");
+        score.trackview_rect = New<RectTransform>("TrackView");
+        score.meters_rect = New<RectTransform>("Meters");
+        score.menu_button = New<SVGImage>("MenuButton");
 
         end = new GameObject("EndPanel").AddComponent<EndPanel>();
-        end.flash = UI<Image>("Flash");
+        end.flash = New<Image>("Flash");
         end.flash.enabled = false;
-        end.record_rect = UI<RectTransform>("Record");
-        end.complete_rect = UI<RectTransform>("Complete");
-        end.record_text = UI<TextMeshProUGUI>("RecordText");
-        end.complete_text = UI<TextMeshProUGUI>("CompleteText");
+        end.record_rect = New<RectTransform>("Record");
+        end.complete_rect = New<RectTransform>("Complete");
+        end.record_text = New<TextMeshProUGUI>("RecordText");
+        end.complete_text = New<TextMeshProUGUI>("CompleteText");
         end.record_ps = new GameObject("RecordPS");
         end.record_ps.SetActive(false);
     }
 
     void Play(string level, bool online = true)
     {
-        Assert.True(Boot(online));
+        if (!Controller.c) Assert.True(Boot(online));
         scenes.Add(level);
         Engine.RegisterScene(level, Scene);
         new GameObject("StoreController").AddComponent<StoreController>();
@@ -143,6 +121,8 @@ public class TrackTests : GameTest
     [Fact]
     public void CannonHousesAndFires()
     {
+        Assert.True(Boot());
+        Storage.st.pd.SetCosOwnedEquipped("up001");
         Play("CH1");
         Cannon cannon = MakeCannon(false);
         Assert.Equal(17f * 1.2f, cannon.speed, 3);

@@ -196,12 +196,16 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>SpriteRenderer shortcuts (DOTween43 layout).</summary>
+    /// <summary>SpriteRenderer shortcuts (DOTween43 layout); a missing renderer gets a tween that does nothing.</summary>
     public static class ShortcutExtensions43
     {
         /// <summary>Tweens the alpha of the colour only.</summary>
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
+            if (target == null)
+            {
+                return TweenManager.Missing();
+            }
             float from = target.color.a;
             return TweenManager.Add(target, duration, e =>
             {

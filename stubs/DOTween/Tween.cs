@@ -163,6 +163,13 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>A tween on a missing target does nothing but log, as DOTween's safe mode does.</summary>
+        internal static Tweener Missing()
+        {
+            Debug.Log("DOTween: the target of a tween is missing; the tween is ignored");
+            return new Tweener(null, 0f, e => { }) { complete = true, killed = true };
+        }
+
         private static void EnsureUpdater()
         {
             if (updater != null)

@@ -6,22 +6,18 @@
 //                                         ErrorMessage "Cannot resolve destination host"), which the game reads as "offline".
 //   TimeSpan ClockOffset { get; set; }    added to DateTime.UtcNow for every time rule (daily statistic resets, daily gift,
 //                                         explore gift, 3 ads a day); DateTime Now { get; } is that clock (UTC).
-//   string TitleFile { get; set; }        the title JSON (default: <app folder>/PlayFab/title.json), read on first use and by Reset().
-//   void Reset()                          reload the title file, drop players and session, clear the queue,
+//   void Reset()                          reload the title file (<app folder>/PlayFab/title.json, read on first use too), drop players and session, clear the queue,
 //                                         Reachable = true, ClockOffset = 0.
 //   int Pending { get; }                  answers waiting for delivery on a later frame.
 //   Player Session { get; }               the logged-in player (null before a login).
 //   IReadOnlyList<Player> Players { get; }
-//   Player FindPlayer(string playFabId), FindPlayerByDevice(string androidDeviceId), FindPlayerByFacebook(string facebookId)
+//   Player FindPlayer(string playFabId), FindPlayerByDevice(string androidDeviceId)
 //   Player AddPlayer(string displayName, string androidDeviceId = null, string facebookId = null)
-//   void RemovePlayer(string playFabId)
 //   int StatisticVersion(string name)     current version (daily boards roll over at 00:00 UTC of Now).
 //   string GetTitleData(string key); void SetTitleData(string key, string value)
-//   void AddFacebookUser(string facebookId, string token, string name, params string[] friendIds)
-//                                         a Facebook account the server can verify a token of (besides Facebook.Unity.FB.StandIn).
 // Player (public): Id, DisplayName, AvatarUrl, FacebookId, Created, AndroidDeviceIds, IosDeviceIds,
 //   Currency (code -> balance, always CR and GE), CollectedRewards, ExploreStreak, ExploreNextGrant, GiftStreak, GiftNextGrant,
-//   AdDay, AdCount; GiveItem(itemId), HasItem(itemId), ItemIds(), SetStatistic(name, value, version = current),
+//   AdDay, AdCount; GiveItem(itemId), HasItem(itemId), SetStatistic(name, value, version = current),
 //   GetStatistic(name, version = current) -> int?.
 // Answers are queued and delivered in order on a later frame by the stand-ins' hidden runner; an exception thrown by a
 // callback is caught and logged. Calls other than the two logins throw when no player is logged in, as the SDK does.
@@ -66,11 +62,6 @@ namespace PlayFab.StandIn
         public bool HasItem(string itemId)
         {
             return Inventory.Any(i => i.ItemId == itemId);
-        }
-
-        public List<string> ItemIds()
-        {
-            return Inventory.Select(i => i.ItemId).ToList();
         }
 
         public void SetStatistic(string name, int value, int? version = null)
@@ -171,7 +162,6 @@ namespace PlayFab.StandIn
 
         public static bool Reachable { get; set; } = true;
         public static TimeSpan ClockOffset { get; set; } = TimeSpan.Zero;
-        public static string TitleFile { get; set; } = Path.Combine(AppContext.BaseDirectory, "PlayFab", "title.json");
 
         public static DateTime Now
         {
@@ -212,12 +202,6 @@ namespace PlayFab.StandIn
             return players.Find(p => p.AndroidDeviceIds.Contains(androidDeviceId));
         }
 
-        public static Player FindPlayerByFacebook(string facebookId)
-        {
-            EnsureLoaded();
-            return facebookId == null ? null : players.Find(p => p.FacebookId == facebookId);
-        }
-
         public static Player AddPlayer(string displayName, string androidDeviceId = null, string facebookId = null)
         {
             EnsureLoaded();
@@ -229,16 +213,6 @@ namespace PlayFab.StandIn
             }
             p.FacebookId = facebookId;
             return p;
-        }
-
-        public static void RemovePlayer(string playFabId)
-        {
-            EnsureLoaded();
-            players.RemoveAll(p => p.Id == playFabId);
-            if (session != null && session.Id == playFabId)
-            {
-                session = null;
-            }
         }
 
         public static int StatisticVersion(string name)
@@ -261,13 +235,6 @@ namespace PlayFab.StandIn
         {
             EnsureLoaded();
             titleData[key] = value;
-        }
-
-        public static void AddFacebookUser(string facebookId, string token, string name, params string[] friendIds)
-        {
-            EnsureLoaded();
-            facebookUsers.RemoveAll(u => u.Id == facebookId);
-            facebookUsers.Add(new FacebookUser { Id = facebookId, Token = token, Name = name, Friends = new List<string>(friendIds) });
         }
 
         // ---- queue ----
@@ -484,7 +451,7 @@ namespace PlayFab.StandIn
             nextInstanceNumber = 0;
             order = 0;
 
-            string path = TitleFile;
+            string path = Path.Combine(AppContext.BaseDirectory, "PlayFab", "title.json");
             if (!File.Exists(path))
             {
                 path = Path.Combine(Path.GetDirectoryName(typeof(PlayFabServer).Assembly.Location) ?? "", "PlayFab", "title.json");

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Text.Json;
 using PlayFab.ClientModels;
 
@@ -168,7 +167,7 @@ namespace PlayFab.StandIn
             return new GetFriendsListResult { Friends = friends };
         }
 
-        // ---- Facebook (the server asks Facebook about a token: the Facebook stand-in's user or a user the title file/host added) ----
+        // ---- Facebook (the server asks Facebook about a token: the Facebook stand-in's user or a user the title file lists) ----
 
         private static FacebookUser VerifyFacebookToken(string token)
         {
@@ -389,43 +388,10 @@ namespace PlayFab.StandIn
             return new ValidateGooglePlayPurchaseResult();
         }
 
-        /// <summary>ReceiptData: JSON (or base64 of JSON) with product_id/productId and transaction_id/transactionId,
-        /// or an "in_app" array of such objects (the form Apple's verification answers with).</summary>
+        /// <summary>The stand-in store issues no App Store receipts, so every one is refused.</summary>
         internal static ValidateIOSReceiptResult ValidateIOSReceipt(ValidateIOSReceiptRequest request)
         {
-            string text = request.ReceiptData ?? "";
-            try
-            {
-                text = Encoding.UTF8.GetString(Convert.FromBase64String(text));
-            }
-            catch (FormatException)
-            {
-            }
-            string productId = null;
-            string transactionId = null;
-            try
-            {
-                using (JsonDocument doc = JsonDocument.Parse(text))
-                {
-                    JsonElement purchase = doc.RootElement;
-                    JsonElement inApp;
-                    if (purchase.TryGetProperty("in_app", out inApp) && inApp.ValueKind == JsonValueKind.Array && inApp.GetArrayLength() > 0)
-                    {
-                        purchase = inApp[0];
-                    }
-                    productId = Str(purchase, "product_id") ?? Str(purchase, "productId");
-                    transactionId = Str(purchase, "transaction_id") ?? Str(purchase, "transactionId");
-                }
-            }
-            catch (JsonException)
-            {
-            }
-            if (productId == null || transactionId == null)
-            {
-                throw Fail(PlayFabErrorCode.InvalidReceipt, "Receipt could not be verified");
-            }
-            RedeemReceipt("apple:" + transactionId, productId);
-            return new ValidateIOSReceiptResult();
+            throw Fail(PlayFabErrorCode.InvalidReceipt, "Receipt could not be verified");
         }
 
         private static void RedeemReceipt(string key, string productId)

@@ -12,6 +12,8 @@
 //   Engine.Reset()                        destroys everything now; time back to 0; scene registry kept
 //   Engine.RegisterScene(name, build)     what SceneManager.LoadScene(name) builds
 //   Engine.MouseDown(gameObject)          the player clicks the object: sends OnMouseDown
+//   Engine.Pause(paused), Engine.Quit()   the application pauses (or resumes) or ends: sends
+//                                         OnApplicationPause(paused) or OnApplicationQuit
 // A message method that throws is logged (as the engine does) and the frame goes on.
 using System;
 using System.Collections;
@@ -114,6 +116,27 @@ namespace UnityEngine
         public static void MouseDown(GameObject target)
         {
             target.SendMessage("OnMouseDown");
+        }
+
+        public static void Pause(bool paused)
+        {
+            SendToRunning("OnApplicationPause", paused);
+        }
+
+        public static void Quit()
+        {
+            SendToRunning("OnApplicationQuit", null);
+        }
+
+        private static void SendToRunning(string message, object arg)
+        {
+            foreach (MonoBehaviour mb in LiveBehaviours())
+            {
+                if (IsRunning(mb))
+                {
+                    SendMessage(mb, message, arg);
+                }
+            }
         }
 
         // As in the engine the load happens at the end of the frame (the next Frame when called

@@ -5,8 +5,7 @@
 //   first live one found.
 // - eventSystem.SetPointerOverGameObject(pointerId, over): which pointers (touch fingerIds) are over UI;
 //   IsPointerOverGameObject(pointerId) reads it. Initially no pointer is over UI.
-// - A host delivers pointer events through EventTrigger.OnPointerDown/OnPointerUp/OnPointerClick; as
-//   in the engine, a disabled trigger or one on an inactive object ignores them.
+// - A host delivers pointer events through EventTrigger.OnPointerUp; as in the engine, a disabled trigger or one on an inactive object ignores them.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -115,19 +114,9 @@ namespace UnityEngine.EventSystems
 
         public List<Entry> triggers = new List<Entry>();
 
-        public virtual void OnPointerDown(PointerEventData eventData)
-        {
-            Execute(EventTriggerType.PointerDown, eventData);
-        }
-
         public virtual void OnPointerUp(PointerEventData eventData)
         {
             Execute(EventTriggerType.PointerUp, eventData);
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            Execute(EventTriggerType.PointerClick, eventData);
         }
 
         private void Execute(EventTriggerType id, BaseEventData eventData)

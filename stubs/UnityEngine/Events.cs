@@ -14,11 +14,6 @@ namespace UnityEngine.Events
             calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            calls.Remove(call);
-        }
-
         // Calls every listener in the order added; listeners added during the call wait for the next one.
         public void Invoke(T0 arg0)
         {

@@ -97,6 +97,10 @@ namespace UnityEngine
                             Engine.StopCoroutines(mb, null);
                         }
                     }
+                    else if (c is ParticleSystem ps)
+                    {
+                        ps.Observe();
+                    }
                 }
             }
             foreach (Transform child in transform.children.ToArray())

@@ -248,9 +248,8 @@ namespace UnityEngine
             }
         }
 
-        // The engine starts a play-on-awake system each time its object becomes active. Messages reach
-        // only MonoBehaviours here, so Observe also notices the object turned active at the first call
-        // after that (OnEnable is kept for an engine that sends it to every component).
+        // The engine starts a play-on-awake system each time its object becomes active: the object
+        // calls Observe whenever its active state changes, and so does the system when it is asked.
         private void OnEnable()
         {
             S.seenActive = true;
@@ -260,7 +259,7 @@ namespace UnityEngine
             }
         }
 
-        private void Observe()
+        internal void Observe()
         {
             bool active = gameObject != null && gameObject.activeInHierarchy;
             if (active && !S.seenActive)

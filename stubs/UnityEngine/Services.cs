@@ -1,26 +1,14 @@
 // Stand-in for UnityEngine (Social): not the package itself; only the members this project calls.
 //
-// Host-readable state: Social.StandInScores (every score reported, oldest first) and
-// Social.StandInLeaderboardUIShown (how many times the leaderboard UI was asked for). A report needs
-// an authenticated local user, as on the engine's local platform; Social.localUser.Authenticate signs
-// in at once and succeeds.
+// Scores and the leaderboard UI are logged (nothing is shown). A report needs an authenticated local
+// user, as on the engine's local platform; Social.localUser.Authenticate signs in at once and succeeds.
 using System;
-using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
 {
     public static class Social
     {
-        public struct ReportedScore
-        {
-            public string board;
-            public long score;
-        }
-
-        public static readonly List<ReportedScore> StandInScores = new List<ReportedScore>();
-        public static int StandInLeaderboardUIShown;
-
         private static readonly LocalUser user = new LocalUser();
 
         public static ILocalUser localUser
@@ -32,7 +20,7 @@ namespace UnityEngine
         {
             if (user.authenticated)
             {
-                StandInScores.Add(new ReportedScore { board = board, score = score });
+                Debug.Log("Social: score " + score + " on " + board);
             }
             if (callback != null)
             {
@@ -42,7 +30,7 @@ namespace UnityEngine
 
         public static void ShowLeaderboardUI()
         {
-            StandInLeaderboardUIShown++;
+            Debug.Log("Social: leaderboard UI");
         }
 
         private sealed class LocalUser : ILocalUser

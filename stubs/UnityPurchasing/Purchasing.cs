@@ -124,11 +124,6 @@ namespace UnityEngine.Purchasing
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
 
-        public bool hasReceipt
-        {
-            get { return !string.IsNullOrEmpty(receipt); }
-        }
-
         internal Product(ProductDefinition definition, ProductMetadata metadata)
         {
             this.definition = definition;
@@ -174,8 +169,7 @@ namespace UnityEngine.Purchasing
     /// The billing stand-in. Its product table holds the real-money products (ids and USD prices of
     /// the shared id list). Every purchase answers unpaid (PaymentDeclined) unless the host called
     /// MarkNextPurchasePaid() first; a paid one reaches ProcessPurchase with a Google Play style
-    /// receipt whose order id (= transactionID) is unique. Host-readable: Initiated (product ids
-    /// asked for, in order). Signature(json) gives the signature the store puts next to a receipt json.
+    /// receipt whose order id (= transactionID) is unique. Signature(json) gives the signature the store puts next to a receipt json.
     /// </summary>
     public static class StandInStore
     {
@@ -192,7 +186,6 @@ namespace UnityEngine.Purchasing
         private const string Currency = "USD";
         private const string SigningKey = "stand-in store signing key";
 
-        public static readonly List<string> Initiated = new List<string>();
         private static bool nextPaid;
 
         public static void MarkNextPurchasePaid()
@@ -280,7 +273,6 @@ namespace UnityEngine.Purchasing
 
         public void InitiatePurchase(string productId)
         {
-            StandInStore.Initiated.Add(productId);
             Product product = products.WithID(productId);
             if (product == null)
             {
