@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using DG.Tweening;
+using Lean.Localization;
 using UnityEngine;
 
 /// <summary>
@@ -10,6 +12,14 @@ public class CircuitTimer : MonoBehaviour
 
     public RectTransform timer_rect;
 
+    /// <summary>
+    /// The rows of the three laps, in order.
+    /// </summary>
+    public List<LapTime> laps;
+
+    private int lap;
+    private float lap_start, last_lap;
+
     private void Awake()
     {
         ct = this;
@@ -18,5 +28,27 @@ public class CircuitTimer : MonoBehaviour
     public void Hide()
     {
         timer_rect.DOScaleY(0f, 0.2f);
+    }
+
+    /// <summary>
+    /// A lap is done: its row shows the lap time and the difference to the previous lap, the HUD
+    /// the next lap; the third lap ends the circuit.
+    /// </summary>
+    public void Lap()
+    {
+        float time = ScoreController.sc.time - lap_start;
+        laps[lap].Setup(lap + 1);
+        laps[lap].Lock(time, lap == 0 ? 0f : time - last_lap);
+        lap_start = ScoreController.sc.time;
+        last_lap = time;
+        lap++;
+        if (lap == 3)
+        {
+            ScoreController.sc.CircuitGoalReached();
+        }
+        else
+        {
+            LocalizationController.loc.SetText(ScoreController.sc.lap_text, LeanLocalization.GetTranslationText("Lap") + " " + (lap + 1) + "/3");
+        }
     }
 }

@@ -8,7 +8,8 @@ public class Lazer : MonoBehaviour
     /// </summary>
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if (!Player.p.dead)
+        // Only the ship dies, and not in break mode, where no deadly wall can touch it either.
+        if (!Player.p.dead && !Player.p.breakMode && collision.GetComponent<Player>())
         {
             // As a deadly wall: endless offers a revive first, other modes fail the goal.
             if (Controller.c.current_level.difficulty == Difficulty.ENDLESS)

@@ -56,7 +56,13 @@ public class EndOfLevelTests : GameTest
 		var r = (root = new GameObject("Scene")).transform;
 		New<EventSystem>(null, r);
 		(pl = Ship(Vector2.zero)).transform.SetParent(r);
-		Fill(New<CircuitTimer>(null, r));
+		Track(r);
+		var laps = Fill(New<CircuitTimer>(null, r)).laps;
+		for (int i = 0; i < 3; i++)
+		{
+			laps.Add(Fill(New<LapTime>(null, r)));
+			laps[i].red = new Color32(255, 0, 0, 255);
+		}
 		sc = New<Canvas>(null, r).gameObject.AddComponent<ScoreController>();
 		sc.slowmo_meter = Fill(New<CapacityUI>(null, sc.transform));
 		Fill(sc).trackview_rect.gameObject.AddComponent<EventTrigger>();
@@ -85,50 +91,41 @@ public class EndOfLevelTests : GameTest
 	void Timing() => Assert.Equal((ScoreController.SCORE_TYPE.TIMING, sc.retry_svg, false, 0f, true),
 		(sc.score_type, sc.menu_button.vectorGraphics, sc.trackview_rect.GetComponent<EventTrigger>().enabled, sc.trackview_rect.localScale.y, pl.trailPkTransform.gameObject.activeSelf));
 
-	[Fact]
-	public void Circuit()
-	{
-		Level("CH1");
-		sc.StartCircuit();
-		Engine.Run(1f);
-		Timing();
-		var menu = sc.menu_button.rectTransform;
-		Assert.Equal((new Vector2(-44f, -135.5f), 0.8f, 1f), (menu.anchoredPosition, menu.localScale.x, sc.slowmo_meter.transform.localScale.y));
-		Assert.InRange(sc.time, 0.95f, 1.05f);
-		Assert.Equal(string.Format("{0,2:00.0000}", sc.time), sc.timer_text.text);
-	}
-
-	[Theory, InlineData(0, -125000), InlineData(-200000, -125000), InlineData(-50000, -50000)]
-	public void Circuit_RecordKeptOnlyWhenFirstOrBetter(int stored, int kept)
+	// Three laps through the finish between the two cannons: up, back down (half a turn), up again.
+	[Theory, InlineData(0, true), InlineData(-999999999, true), InlineData(-1, false)]
+	public void CircuitOfThreeLapsPostsItsTimeAndKeepsTheBest(int stored, bool record)
 	{
 		Level("CH1");
 		PF.playfab_control.currentCircuitTime = stored;
-		sc.time = 12.5f;
-		sc.CircuitGoalReached();
+		Hold(0);
+		Engine.Run(0.5f);
+		Timing();
+		var menu = sc.menu_button.rectTransform;
+		Assert.Equal((new Vector2(-44f, -135.5f), 0.8f, 1f, "Lap 2/3"), (menu.anchoredPosition, menu.localScale.x, sc.slowmo_meter.transform.localScale.y, sc.lap_text.text));
+		Assert.Equal(string.Format("{0,2:00.0000}", sc.time), sc.timer_text.text);
+		Hold(1f);
+		Engine.Run(0.5f);
+		Assert.Equal("Lap 3/3", sc.lap_text.text);
+		Hold(1f);
 		Engine.Run(3f);
-		Assert.Equal((-125000, kept), (PlayFabServer.Session.GetStatistic("ChallengeBoard"), (int)PF.playfab_control.currentCircuitTime));
-		Assert.Equal(kept == stored ? ("", "12.5000") : ("12.5000", ""), (ep.record_text.text, ep.complete_text.text));
+		int score = (int)(sc.time * -10000f);
+		string time = string.Format("{0,2:00.0000}", sc.time);
+		Assert.Equal((score, record ? score : stored), (PlayFabServer.Session.GetStatistic("ChallengeBoard"), (int)PF.playfab_control.currentCircuitTime));
+		Assert.Equal(record ? (time, "") : ("", time), (ep.record_text.text, ep.complete_text.text));
 		Assert.Equal((0f, Player.State.FINISHED, true), (CircuitTimer.ct.timer_rect.localScale.y, pl.current_state, cp.gameObject.activeSelf));
+		var laps = CircuitTimer.ct.laps;
+		Assert.Equal(("Lap 1/3", "00.0000", "Lap 3/3", (Color)laps[1].red), (laps[0].lap_number.text, laps[0].lap_diff.text, laps[2].lap_number.text, laps[1].lap_diff.color));
+		Assert.Equal(sc.time, laps.Sum(l => float.Parse(l.lap_time.text)), 3);
 	}
 
 	[Fact]
-	public void Circuit_StartRaceAndLapTimes()
+	public void FirstShotOnAClassicTrackStartsTheRace()
 	{
-		Level("CH1");
-		sc.StartRace();
+		Level("E2");
+		Hold(0.25f); // up and left, past the finish
 		Engine.Run(0.3f);
 		Timing();
 		Assert.Equal(1f, sc.time_rect.localScale.y);
-
-		var lap = Fill(New<LapTime>(null, root.transform));
-		lap.red = new Color32(255, 0, 0, 255);
-		lap.Setup(2);
-		lap.Lock(5.3f, 0.25f);
-		Engine.Run(0.2f);
-		Assert.Equal(("Lap 2/3", "05.3000", "00.2500", (Color)lap.red), (lap.lap_number.text, lap.lap_time.text, lap.lap_diff.text, lap.lap_diff.color));
-		lap.Lock(4f, 0f);
-		Engine.Run(0.2f);
-		Assert.Equal(("00.0000", (Color)lap.green), (lap.lap_diff.text, lap.lap_diff.color));
 	}
 
 	void Count(int credits, Action counting = null)
@@ -279,11 +276,19 @@ public class EndOfLevelTests : GameTest
 	}
 
 	[Fact]
-	public void TrackElements_LazerKillsThePlayer()
+	public void TrackElements_LazerKillsOnlyTheShipOutOfBreakMode()
 	{
 		Level("E2");
 		Advertisement.StandInReady = false;
 		Trigger<Lazer>(new Vector2(0, 3));
+		Body(new Vector2(0, 3));
+		pl.EnableSectorBreakMode(0, 0);
+		pl.transform.position = new Vector2(0, 3);
+		Engine.Run(0.05f);
+		Assert.False(pl.dead);
+		pl.DisableSectorBreakMode();
+		pl.transform.position = Vector2.zero;
+		Engine.Run(0.05f);
 		pl.transform.position = new Vector2(0, 3);
 		Engine.Run(0.05f);
 		Assert.Equal((true, false, 1, "E2"), (pl.dead, pl.rb2d.simulated, Storage.st.FindLevel("E2").attempts, SceneManager.GetActiveScene().name));

@@ -56,6 +56,7 @@ public class EndlessTests : GameTest
         hold = new GameObject("Prefabs");
         hold.SetActive(false);
         player = Ship(V(5));
+        MakeCannon(V(5));
         new GameObject("Camera").AddComponent<CustomCamera>();
         Fill(New<CircuitTimer>());
         Fill(New<StoreController>());
@@ -114,19 +115,14 @@ public class EndlessTests : GameTest
         return p;
     }
 
-    // The ship reaches height y, then slides on a deadly wall.
+    // The ship comes to rest at height y on a deadly floor.
     void Die(float y)
     {
+        player.StopPlayer();
         player.transform.position = V(y);
         Engine.Frame();
-        var w = new GameObject("Wall") { layer = 8 };
-        w.transform.position = V(y - 0.7f);
-        w.AddComponent<BoxCollider2D>().size = new Vector2(9, 1);
-        w.AddComponent<Wall>().wall_type = Wall.WallType.DEADLY;
-        player.ray_layer_mask = 1 << 8;
-        player.transform.position = V(y);
-        player.current_state = Player.State.SLIDING_ABOVE_HORIZONTAL;
-        Engine.Frame();
+        MakeWall(V(y - 0.7f), Wall.WallType.DEADLY, 9);
+        Engine.Run(0.05f);
     }
 
     [Fact]
@@ -138,7 +134,7 @@ public class EndlessTests : GameTest
         Load();
         Engine.Run(1);
         Assert.Equal(5, endless.gemTime);
-        score.StartEndless();
+        Hold(0); // the first shot starts the measuring
         Engine.Run(1);
         Assert.Equal(6.5f, endless.creditsTime, 1);
         float y = 0;
@@ -168,6 +164,11 @@ public class EndlessTests : GameTest
             Assert.Equal(b > 0, blk.Any(s => s.spawnCredits));
             if (b == 2) Assert.Equal(EndlessController.BLOCK_DIFFICULTY.MIX_EH, endless.block_difficulty);
         }
+        // Out of the break the controls resume as if held; with no finger down the slow motion ends.
+        Assert.True(Engine.RunUntil(() => !player.breakMode, 3));
+        Assert.Equal(Controls.c.slowmo_scale, Time.timeScale);
+        Engine.Frame();
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
@@ -209,7 +210,9 @@ public class EndlessTests : GameTest
     public void DistanceAndCheckpoint()
     {
         Load();
-        score.StartEndless();
+        MakeWall(V(6.5f), Wall.WallType.NORMAL, 9); // the first shot stops under it
+        Hold(0);
+        Engine.Run(0.1f);
         player.transform.position = V(70);
         Engine.Run(0.05f);
         Assert.Equal("65m", score.meters_text.text);
@@ -299,6 +302,7 @@ public class EndlessTests : GameTest
         Assert.Equal(new PowerUp[] { boost }, endless.playerActivePowerups);
 
         // stops the revive's lift, keeps the list
+        player.DisableSectorBreakMode(); // a break sector ends the boost
         Die(100);
         endless.ClearActivePowerUps();
         Engine.Run(1.5f);

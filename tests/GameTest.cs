@@ -34,6 +34,7 @@ public abstract class GameTest : IDisposable
         Advertisement.StandInShown.Clear();
         GameAnalytics.Events.Clear();
         LeanLocalization.CurrentLanguage = "English";
+        Input.SetTouches();
     }
 
     /// <summary>
@@ -106,6 +107,51 @@ public abstract class GameTest : IDisposable
         p.visuals = New<Transform>("Visuals", p).gameObject;
         p.ray_layer_mask = 1 << 8;
         return Fill(p, "skin", "trailPackage", "trailPkTransform", "rb2d", "cc2d", "anim", "trailRen");
+    }
+
+    /// <summary>One frame of `seconds` real time with the player's finger in this phase (null: lifted).</summary>
+    protected static void Finger(TouchPhase? phase, float seconds = 1f / 60f)
+    {
+        Input.SetTouches(phase == null ? new Touch[0] : new[] { new Touch { phase = phase.Value } });
+        Engine.Frame(seconds);
+    }
+
+    /// <summary>The player's finger goes down, stays for `seconds` of real time (one frame) and lifts.</summary>
+    protected static void Hold(float seconds)
+    {
+        Finger(TouchPhase.Began, 0f);
+        Finger(TouchPhase.Stationary, seconds);
+        Finger(null);
+    }
+
+    /// <summary>A wall as a level holds it: a solid box on the walls' layer.</summary>
+    protected static Wall MakeWall(Vector2 at, Wall.WallType type, float width = 1f)
+    {
+        Wall w = New<BoxCollider2D>("Wall").gameObject.AddComponent<Wall>();
+        w.gameObject.layer = 8;
+        w.transform.position = at;
+        w.GetComponent<BoxCollider2D>().size = new Vector2(width, 1f);
+        w.wall_type = type;
+        return w;
+    }
+
+    /// <summary>A cannon; its aim turns a quarter in 0.5 s of holding (in slow motion).</summary>
+    protected static Cannon MakeCannon(Vector2 at, Component parent = null)
+    {
+        Cannon c = Fill(New<SpriteRenderer>("Cannon", parent).gameObject.AddComponent<Cannon>(), "cc2d");
+        c.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+        c.transform.position = at;
+        c.timePerRevolution = 0.2f;
+        return c;
+    }
+
+    /// <summary>A straight track: the first cannon at the origin (where the ship starts), the finish at (0, 3), a cannon at (0, 6).</summary>
+    protected static Cannon[] Track(Component parent = null)
+    {
+        FinishLine finish = New<FinishLine>("Finish", parent);
+        finish.transform.position = new Vector2(0f, 3f);
+        finish.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        return new[] { MakeCannon(Vector2.zero, parent), MakeCannon(new Vector2(0f, 6f), parent) };
     }
 
     public virtual void Dispose()

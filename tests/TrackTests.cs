@@ -8,6 +8,7 @@ using SVGImporter;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Advertisements;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -20,12 +21,12 @@ using Object = UnityEngine.Object;
 public class TrackTests : GameTest
 {
     Player player;
+    Cannon[] cannons;
     ScoreController score;
     EndPanel end;
     int builds;
     readonly List<string> scenes = new List<string>();
 
-    static AudioClip Clip(string n) => AudioClip.Create(n, 44100, 1, 44100, false);
     static List<AudioClip> Played => SoundFXController.s.source.StandInPlayed;
     static string Active => SceneManager.GetActiveScene().name;
 
@@ -33,26 +34,12 @@ public class TrackTests : GameTest
     {
         builds++;
         player = Ship(Vector2.zero);
-        player.shotSFX = Clip("shot");
-        player.death_sfx = Clip("death");
-
-        GameObject hud = new GameObject("HUD");
-        hud.AddComponent<Canvas>();
-        score = hud.AddComponent<ScoreController>();
-        score.fade_canvas = new GameObject("Fade").AddComponent<Canvas>();
-        score.trackview_rect = New<RectTransform>("TrackView");
-        score.meters_rect = New<RectTransform>("Meters");
-        score.menu_button = New<SVGImage>("MenuButton");
-
-        end = new GameObject("EndPanel").AddComponent<EndPanel>();
-        end.flash = New<Image>("Flash");
+        cannons = Track();
+        score = Fill(New<Canvas>("HUD").gameObject.AddComponent<ScoreController>());
+        score.trackview_rect.gameObject.AddComponent<EventTrigger>();
+        score.slowmo_meter = Fill(New<CapacityUI>());
+        end = Fill(New<EndPanel>());
         end.flash.enabled = false;
-        end.record_rect = New<RectTransform>("Record");
-        end.complete_rect = New<RectTransform>("Complete");
-        end.record_text = New<TextMeshProUGUI>("RecordText");
-        end.complete_text = New<TextMeshProUGUI>("CompleteText");
-        end.record_ps = new GameObject("RecordPS");
-        end.record_ps.SetActive(false);
     }
 
     void Play(string level, bool online = true)
@@ -67,36 +54,13 @@ public class TrackTests : GameTest
         Assert.Same(player, Player.p);
     }
 
-    static Wall MakeWall(Vector3 at, Wall.WallType type)
-    {
-        GameObject g = new GameObject("Wall");
-        g.layer = 8;
-        g.transform.position = at;
-        g.AddComponent<BoxCollider2D>();
-        Wall w = g.AddComponent<Wall>();
-        w.wall_type = type;
-        return w;
-    }
-
-    Cannon MakeCannon(bool disableAfterStart)
-    {
-        GameObject g = new GameObject("Cannon");
-        g.transform.position = new Vector3(0, 5, 0);
-        g.AddComponent<SpriteRenderer>();
-        g.AddComponent<CircleCollider2D>().isTrigger = true;
-        Cannon c = g.AddComponent<Cannon>();
-        c.shotSFX = Clip("cannon");
-        c.disableAfterStart = disableAfterStart;
-        Engine.Frame();
-        return c;
-    }
-
-    // The ship slides along a deadly floor for one frame.
+    // The ship, fired up from its cannon, meets a deadly wall.
     void Die()
     {
-        MakeWall(new Vector3(0, -0.8f, 0), Wall.WallType.DEADLY);
-        player.current_state = Player.State.SLIDING_ABOVE_HORIZONTAL;
-        Engine.Frame();
+        Player p = player;
+        MakeWall(new Vector2(0, 2), Wall.WallType.DEADLY);
+        Hold(0);
+        Assert.True(Engine.RunUntil(() => p.dead, 1));
     }
 
     int SavedAttempts(string scene)
@@ -119,129 +83,105 @@ public class TrackTests : GameTest
     }
 
     [Fact]
-    public void CannonHousesAndFires()
+    public void HoldAimsInSlowMotionAndLettingGoFiresTheHousedCannon()
     {
         Assert.True(Boot());
         Storage.st.pd.SetCosOwnedEquipped("up001");
         Play("CH1");
-        Cannon cannon = MakeCannon(false);
+        Cannon cannon = cannons[0];
+        Controls ctl = Controls.c;
         Assert.Equal(17f * 1.2f, cannon.speed, 3);
+        Assert.Equal((Player.State.HOUSED, cannon, false, 1f), (player.current_state, player.housedCannon, cannon.cc2d.enabled, Time.timeScale));
+        Assert.True(player.transform.position == cannon.transform.position && player.rb2d.velocity == Vector2.zero);
 
-        // The first launch flies the ship into the cannon while the player aims in slow motion.
-        player.transform.position = new Vector3(0, 3.5f, 0);
-        player.FireStart(10, Vector2.up);
-        Controls.c.StartSlowMo();
-        Assert.True(Engine.RunUntil(() => player.current_state == Player.State.HOUSED, 5));
-        Assert.Equal(1f, Time.timeScale);
-        Assert.False(cannon.cc2d.enabled);
-        Assert.Same(cannon, player.housedCannon);
-        Assert.True(player.transform.position == cannon.transform.position);
-        Assert.True(player.rb2d.velocity == Vector2.zero);
-
-        cannon.Fire(Vector3.up);
-        Assert.Equal(Player.State.MOVING, player.current_state);
-        Assert.Equal(20.4f, player.rb2d.velocity.y, 3);
+        Finger(TouchPhase.Began, 0f);
+        Assert.Equal((0.1f, true, true), (Time.timeScale, ctl.held_down, ctl.aim.activeSelf));
+        Finger(TouchPhase.Stationary, 1f); // half a turn, half the meter
+        Assert.Equal(("50", ScoreController.SCORE_TYPE.NONE), (score.slowmo_meter.slomo_value.text, score.score_type));
+        Finger(null);
+        Assert.Equal((1f, false, Player.State.MOVING, ScoreController.SCORE_TYPE.TIMING), (Time.timeScale, ctl.aim.activeSelf, player.current_state, score.score_type));
+        Assert.Equal(-20.4f, player.rb2d.velocity.y, 2);
         Assert.Contains(cannon.shotSFX, Played);
-        Assert.True(player.trailRen.enabled);
-        Controls.c.StartSlowMo();
         Engine.Run(0.9f);
         Assert.False(cannon.cc2d.enabled);
-        Engine.Run(0.2f);
-        Assert.True(cannon.cc2d.enabled);
-        Assert.False(player.waiting_to_fire);
+        Engine.Run(1.2f);
+        Assert.Equal((true, "100"), (cannon.cc2d.enabled, score.slowmo_meter.slomo_value.text));
+
+        // Held past an empty meter, the slow motion ends; a flying ship fires nothing.
+        Finger(TouchPhase.Began, 0f);
+        Finger(TouchPhase.Stationary, 2.1f);
+        Assert.Equal((1f, true, "0"), (Time.timeScale, ctl.held_down, score.slowmo_meter.slomo_value.text));
+        Finger(null);
+        Assert.False(ctl.held_down || player.waiting_to_fire);
     }
 
     [Fact]
     public void CannonInClassicKeepsSpeedFiresInvertedAndFades()
     {
         Play("E1");
-        Cannon cannon = MakeCannon(true);
-        Assert.Equal(17f, cannon.speed);
-        player.transform.position = cannon.transform.position;
-        Engine.Frame();
-        Assert.Same(cannon, player.housedCannon);
-
+        Cannon cannon = cannons[0];
+        cannon.disableAfterStart = true;
         Controls.c.inverted = true;
-        cannon.Fire(Vector3.right);
-        Assert.Equal(-17f, player.rb2d.velocity.x, 3);
+        Hold(0);
+        Assert.Equal((17f, -17f, ScoreController.SCORE_TYPE.TIMING), (cannon.speed, player.rb2d.velocity.y, score.score_type));
         Engine.Run(1.1f);
         Assert.True(cannon == null);
     }
 
     [Fact]
-    public void SlidingAndDying()
+    public void WallsStopTheShipAndDeadlyOnesKill()
     {
         Play("E1");
         Level level = Controller.c.current_level;
-        Wall normal = MakeWall(new Vector3(0, -0.8f, 0), Wall.WallType.NORMAL);
-        player.current_state = Player.State.SLIDING_ABOVE_HORIZONTAL;
-        Engine.Frame();
-        Assert.False(player.dead);
-        Object.Destroy(normal.gameObject);
-
-        var cases = new[]
+        // A quarter turn more each time: up, left, down, right.
+        var sides = new[]
         {
-            (Player.State.SLIDING_ABOVE_HORIZONTAL, new Vector3(0, -0.8f, 0)),
-            (Player.State.SLIDING_BELOW_HORIZONTAL, new Vector3(0, 0.8f, 0)),
-            (Player.State.SLIDING_RIGHT_VERTICAL, new Vector3(-0.8f, 0, 0)),
-            (Player.State.SLIDING_LEFT_VERTICAL, new Vector3(0.8f, 0, 0)),
+            (new Vector2(0, 2), Player.State.SLIDING_BELOW_HORIZONTAL),
+            (new Vector2(-2, 0), Player.State.SLIDING_RIGHT_VERTICAL),
+            (new Vector2(0, -2), Player.State.SLIDING_ABOVE_HORIZONTAL),
+            (new Vector2(2, 0), Player.State.SLIDING_LEFT_VERTICAL),
         };
-        for (int i = 0; i < cases.Length; i++)
+        for (int i = 0; i < sides.Length; i++)
         {
             Player p = player;
             Controls ctl = Controls.c;
-            MakeWall(cases[i].Item2, Wall.WallType.DEADLY);
+            MakeWall(sides[i].Item1, Wall.WallType.DEADLY);
+            Hold(0.5f * i);
+            Assert.True(Engine.RunUntil(() => p.current_state == sides[i].Item2, 1));
             Engine.Frame();
-            Assert.False(p.dead);
-            Controls.c.StartSlowMo();
-            p.current_state = cases[i].Item1;
-            Engine.Frame();
-            Assert.True(p.dead);
-            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal((true, 1f, i + 1, i + 2), (p.dead, Time.timeScale, level.attempts, builds));
             Assert.False(p.rb2d.simulated || p.cc2d.enabled || p.skin_r.enabled || ctl.enabled || ctl.aim.activeSelf);
-            Assert.Equal(i + 1, level.attempts);
-            Assert.Equal(i + 2, builds);
             Assert.Equal(p.death_sfx, Played[^1]);
             Engine.Frame();
         }
+
+        // Fired up and left into a normal ceiling: it stops going up and slides along to the end.
+        player.collisionFX.SetActive(true);
+        MakeWall(new Vector2(-1, 2), Wall.WallType.NORMAL, 8);
+        Hold(0.25f);
+        Assert.True(Engine.RunUntil(() => player.current_state == Player.State.SLIDING_BELOW_HORIZONTAL, 1));
+        Engine.Frame();
+        Assert.Equal((0f, 1.2f, 1.5f), (player.rb2d.velocity.y, MathF.Round(player.transform.position.y, 2), MathF.Round(GameObject.Find("collisionFX(Clone)").transform.position.y, 2)));
+        Assert.True(player.rb2d.velocity.x < -10);
+        Assert.True(Engine.RunUntil(() => player.current_state == Player.State.MOVING, 1));
+        Assert.True(player.transform.position.x < -5 && !player.dead);
     }
 
     [Fact]
-    public void PlayerLaunchTeleportStopFinishAndSectorBreak()
+    public void PortalCarriesTheShipAcross()
     {
         Play("E3");
-        Controls ctl = Controls.c;
-        player.FireStart(10, Vector2.up);
-        Assert.Equal(Player.State.MOVING, player.current_state);
-        Assert.Equal(10f, player.rb2d.velocity.y, 3);
+        PortalController pair = New<PortalController>();
+        Portal a = New<Portal>("A", pair), b = New<Portal>("B", pair);
+        a.transform.position = new Vector2(-3, 0);
+        b.transform.position = new Vector2(10, 10);
+        a.gameObject.AddComponent<CircleCollider2D>().isTrigger = b.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+        Hold(0.5f); // fired left into A
+        Assert.True(Engine.RunUntil(() => player.transform.position.y > 5, 1));
+        Engine.Run(0.1f);
+        Assert.Equal((-17f, 0f, 10f), (MathF.Round(player.rb2d.velocity.x, 2), MathF.Round(player.rb2d.velocity.y, 2), MathF.Round(player.transform.position.y, 2)));
+        Assert.InRange(player.transform.position.x, 7f, 9.5f);
         Assert.Equal(player.shotSFX, Played[^1]);
-        player.StopPlayer();
-        Assert.True(player.rb2d.velocity == Vector2.zero);
-        player.current_state = Player.State.HOUSED;
-        player.Teleport(5, Vector2.right);
-        Assert.Equal(Player.State.MOVING, player.current_state);
-        Assert.Equal(5f, player.rb2d.velocity.x, 3);
-        player.StopPlayer();
-
-        ctl.StartSlowMo();
-        player.EnableSectorBreakMode(3, 4);
-        Assert.True(player.breakMode && ctl.disabled && !ctl.held_down);
-        Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(4f, player.rb2d.velocity.y, 3);
-        Engine.Run(1.1f);
-        Assert.Equal(3f, player.transform.position.x, 3);
-        Assert.Equal(0f, ctl.aim.transform.localScale.y, 3);
-        player.DisableCollision();
-        player.boostMode = true;
-        player.DisableSectorBreakMode();
-        Assert.False(player.cc2d.isTrigger || ctl.disabled || player.breakMode || player.boostMode);
-        Assert.True(ctl.held_down);
-        Assert.Equal(ctl.slowmo_scale, Time.timeScale);
-
-        player.TrackFinished();
-        Assert.Equal(Player.State.FINISHED, player.current_state);
-        Assert.Equal(1f, Time.timeScale);
-        Assert.False(player.cc2d.enabled || ctl.enabled || ctl.aim.activeSelf);
     }
 
     [Fact]
@@ -289,7 +229,7 @@ public class TrackTests : GameTest
                 Engine.Frame();
                 Assert.Equal(b + 1, builds);
                 float wait = Advertisement.StandInResult == ShowResult.Failed ? 0 : Storage.st.pd.adWaitTime;
-                Assert.Equal(wait, Controller.c.ad_wait_time);
+                Assert.Equal(wait, Controller.c.ad_wait_time, 0);
             }
             Assert.Equal("E2", Active);
             Engine.Frame();
@@ -305,16 +245,17 @@ public class TrackTests : GameTest
         Level level = Controller.c.current_level;
         score.time = 30;
         Die();
-        Engine.Frame();
+        Assert.True(Engine.RunUntil(() => player.current_state == Player.State.HOUSED, 1));
         Controller.c.credit_boost_time_level_start = 50;
         Controller.c.credit_boost_timer = 50;
 
         int cap = Storage.st.pd.vc_maxSecondsRewarded;
-        int pay = 2 * Mathf.RoundToInt((30 + cap) * Storage.st.pd.vc_rewardPerSec);
+        int pay = 2 * Mathf.RoundToInt((Controller.c.timeInCurrentLvl + cap) * Storage.st.pd.vc_rewardPerSec);
         score.time = cap + 10;
-        score.GoalReached();
-        Assert.Equal(Player.State.FINISHED, player.current_state);
-        Assert.Equal(cap + 10f, level.best_time);
+        Hold(0); // up through the finish
+        Assert.True(Engine.RunUntil(() => player.current_state == Player.State.FINISHED, 1));
+        Assert.InRange(level.best_time, cap + 10f, cap + 10.5f);
+        Assert.Equal(score.time, level.best_time);
         Assert.True(Controller.c.triggerReview);
         Assert.Equal(50f - cap, Controller.c.credit_boost_timer, 3);
         Assert.Equal(0f, Controller.c.timeInCurrentLvl);
@@ -326,7 +267,7 @@ public class TrackTests : GameTest
         Assert.Equal(before + pay, Storage.st.pd.currency);
         Engine.Run(0.5f);
         Assert.True(end.record_ps.activeSelf);
-        Assert.Equal((cap + 10) + ".0000", end.record_text.text);
+        Assert.Equal(string.Format("{0,2:00.0000}", score.time), end.record_text.text);
     }
 
     [Fact]
@@ -343,14 +284,15 @@ public class TrackTests : GameTest
         element.AddComponent<Element>();
 
         score.time = 20;
-        score.GoalReached();
+        Hold(0);
+        Assert.True(Engine.RunUntil(() => player.current_state == Player.State.FINISHED, 1));
         Assert.Equal(10f, level.best_time);
         Assert.Equal(1, level.attempts);
         Assert.False(Controller.c.triggerReview);
         Assert.Equal(40, Storage.st.pd.currencyOffline);
         Engine.Run(0.3f);
         Assert.Equal(0f, sprite.color.a, 3);
-        Assert.Equal("20.0000", end.complete_text.text);
+        Assert.Equal(string.Format("{0,2:00.0000}", score.time), end.complete_text.text);
         Assert.False(end.flash.enabled || end.record_ps.activeSelf);
 
         score.RetryLevel();

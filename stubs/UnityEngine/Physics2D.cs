@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine (2D physics, plain): not the package itself; only the members this project calls.
-// Bodies move by their velocity each physics step; there is no collision response. Overlapping
-// enabled colliders, at least one a trigger and at least one with a simulated Rigidbody2D, send
-// OnTriggerEnter2D/OnTriggerExit2D to both sides. Shapes ignore rotation (circles and upright boxes).
+// Bodies move by their velocity each physics step. A simulated body's solid circle that meets a solid
+// box is pushed out of it and loses the speed into it (no bounce), so it slides along; both sides get
+// OnCollisionEnter2D/OnCollisionExit2D. Overlapping enabled colliders, at least one a trigger and at
+// least one with a simulated Rigidbody2D, send OnTriggerEnter2D/OnTriggerExit2D to both sides. Shapes
+// ignore rotation (circles and upright boxes).
 using System;
 using System.Collections.Generic;
 
@@ -103,6 +105,33 @@ namespace UnityEngine
         }
     }
 
+    public struct ContactPoint2D
+    {
+        public Vector2 point { get; internal set; }
+        // Points away from the other side.
+        public Vector2 normal { get; internal set; }
+    }
+
+    public class Collision2D
+    {
+        private readonly ContactPoint2D contact;
+
+        internal Collision2D(Collider2D other, Vector2 point, Vector2 normal)
+        {
+            gameObject = other.gameObject;
+            contact = new ContactPoint2D { point = point, normal = normal };
+        }
+
+        // The other side's object.
+        public GameObject gameObject { get; }
+
+        // A circle meets a box at one point.
+        public ContactPoint2D GetContact(int index)
+        {
+            return contact;
+        }
+    }
+
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
@@ -121,6 +150,10 @@ namespace UnityEngine
         public static Vector2 gravity = new Vector2(0f, -9.81f);
 
         private static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
+        // Circle and box in contact, with the point and the normal towards the circle.
+        private static Dictionary<(Collider2D, Collider2D), (Vector2, Vector2)> touching = new Dictionary<(Collider2D, Collider2D), (Vector2, Vector2)>();
+        // A contact holds while the circle is this close to the box, so a slide keeps it.
+        private const float ContactSkin = 0.01f;
 
         // The nearest enabled collider on the mask along the ray (triggers too; a collider that
         // holds the origin is hit at distance 0).
@@ -254,6 +287,7 @@ namespace UnityEngine
             }
 
             List<Collider2D> colliders = LiveColliders();
+            Collide(colliders);
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {
@@ -292,14 +326,86 @@ namespace UnityEngine
             }
         }
 
+        // Solid circles of simulated bodies against solid boxes of other bodies (or none).
+        private static void Collide(List<Collider2D> colliders)
+        {
+            Dictionary<(Collider2D, Collider2D), (Vector2, Vector2)> now = new Dictionary<(Collider2D, Collider2D), (Vector2, Vector2)>();
+            foreach (Collider2D a in colliders)
+            {
+                Rigidbody2D body = a.AttachedBody();
+                if (!(a is CircleCollider2D circle) || a.isTrigger || body == null || !body.simulated)
+                {
+                    continue;
+                }
+                foreach (Collider2D b in colliders)
+                {
+                    if (!(b is BoxCollider2D box) || b.isTrigger || b.AttachedBody() == body)
+                    {
+                        continue;
+                    }
+                    Vector2 c = circle.WorldCenter(), bc = box.WorldCenter(), h = box.WorldHalfSize();
+                    Vector2 d = c - new Vector2(Math.Clamp(c.x, bc.x - h.x, bc.x + h.x), Math.Clamp(c.y, bc.y - h.y, bc.y + h.y));
+                    float r = circle.WorldRadius(), dist = d.magnitude;
+                    if (dist > r + ContactSkin)
+                    {
+                        continue;
+                    }
+                    Vector2 n;
+                    if (dist > 1e-6f)
+                    {
+                        n = d / dist;
+                    }
+                    else
+                    {
+                        // The centre is inside the box: out through the nearest side.
+                        float dx = h.x - Math.Abs(c.x - bc.x), dy = h.y - Math.Abs(c.y - bc.y);
+                        n = dx < dy ? new Vector2(c.x < bc.x ? -1 : 1, 0) : new Vector2(0, c.y < bc.y ? -1 : 1);
+                        dist = -Math.Min(dx, dy);
+                    }
+                    if (dist < r)
+                    {
+                        body.transform.position += (Vector3)(n * (r - dist));
+                    }
+                    float into = Vector2.Dot(body.velocity, n);
+                    if (into < 0f)
+                    {
+                        body.velocity -= n * into;
+                    }
+                    now[(a, b)] = (circle.WorldCenter() - n * r, n);
+                }
+            }
+            Dictionary<(Collider2D, Collider2D), (Vector2, Vector2)> before = touching;
+            touching = now;
+            foreach (var pair in now)
+            {
+                if (!before.ContainsKey(pair.Key))
+                {
+                    SendContact(pair.Key, pair.Value, "OnCollisionEnter2D");
+                }
+            }
+            foreach (var pair in before)
+            {
+                if (!now.ContainsKey(pair.Key))
+                {
+                    SendContact(pair.Key, pair.Value, "OnCollisionExit2D");
+                }
+            }
+        }
+
+        private static void SendContact((Collider2D circle, Collider2D box) pair, (Vector2 point, Vector2 normal) contact, string message)
+        {
+            Send(pair.circle, new Collision2D(pair.box, contact.point, contact.normal), message);
+            Send(pair.box, new Collision2D(pair.circle, contact.point, -contact.normal), message);
+        }
+
         private static void Notify(Collider2D a, Collider2D b, string message)
         {
             Send(a, b, message);
             Send(b, a, message);
         }
 
-        // Trigger messages reach every MonoBehaviour of the collider's object, disabled ones too.
-        private static void Send(Collider2D self, Collider2D other, string message)
+        // Trigger and collision messages reach every MonoBehaviour of the collider's object, disabled ones too.
+        private static void Send(Collider2D self, object other, string message)
         {
             GameObject go = self.gameObject;
             if (self.destroyed || go.destroyed || !go.liveActive)
@@ -318,6 +424,7 @@ namespace UnityEngine
         internal static void ClearContacts()
         {
             contacts.Clear();
+            touching.Clear();
         }
     }
 

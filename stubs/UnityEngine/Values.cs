@@ -294,6 +294,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public static int Abs(int value) { return Math.Abs(value); }
+        public static float Abs(float value) { return Math.Abs(value); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         // Rounds half to even, as the engine does.
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
