@@ -10,12 +10,18 @@ public class BuyLevelPackButton : MonoBehaviour
     public TextMeshProUGUI title, price, desc;
 
     /// <summary>
+    /// The pack last shown, which a tap buys.
+    /// </summary>
+    private LevelPack pack;
+
+    /// <summary>
     /// Only the four listed ids set a title. Any other id keeps whatever title text was there
     /// before.
     /// </summary>
     public void UpdateButton(LevelPack lp)
     {
         print("UPDATE BUTTON");
+        pack = lp;
         this.GetComponent<RectTransform>().DOScaleY(1f, 0.1f);
         this.price.text = lp.price.ToString();
 
@@ -38,6 +44,15 @@ public class BuyLevelPackButton : MonoBehaviour
 
         // Every pack gets the same twelve-level description.
         LocalizationController.loc.SetText(desc, LeanLocalization.GetTranslationText("Unlock 12 levels"));
+    }
+
+    /// <summary>
+    /// Buys the pack in the currency of its catalog price; a bought pack opens its levels.
+    /// </summary>
+    public void Purchase()
+    {
+        bool gems = VirtualCurrencyStore.vcs.Catalog.Find(i => i.ItemId == pack.pf_item_id).VirtualCurrencyPrices.ContainsKey("GE");
+        Popup.p.Purchase(gems ? PlayFabController.VCURRENCY.GE : PlayFabController.VCURRENCY.CR, pack.pf_item_id, pack.price, Popup.p.ShowMessageLevelPack);
     }
 
     public void Hide()

@@ -163,6 +163,42 @@ public class Popup : MonoBehaviour {
         StartCoroutine(waitForClose());
     }
 
+    /// <summary>
+    /// Buys an item with virtual currency as CIPopup.Purchase does: logged out, it connects first;
+    /// with too little of the currency it shows so; the answer (or the login's) goes to show.
+    /// </summary>
+    public void Purchase(PlayFabController.VCURRENCY currency, string item_id, int price, System.Action<string> show)
+    {
+        PlayFabController pf = PlayFabController.playfab_control;
+        if (!pf.logged_in)
+        {
+            OpenAndConnect();
+            PlayFabController.PlayFabLoginAction connected = null;
+            connected = s => { PlayFabController.PlayFabLogin -= connected; show(s); };
+            PlayFabController.PlayFabLogin += connected;
+            pf.LoginWithDeviceID(false);
+        }
+        else if (currency == PlayFabController.VCURRENCY.GE ? Storage.st.pd.gems < price : Storage.st.pd.currency < price)
+        {
+            if (currency == PlayFabController.VCURRENCY.GE)
+            {
+                DisplayNotEnoughGems();
+            }
+            else
+            {
+                DisplayNotEnoughCredits();
+            }
+        }
+        else
+        {
+            Open();
+            PlayFabController.PlayFabPurchaseAction bought = null;
+            bought = s => { PlayFabController.PlayFabVCPurchase -= bought; show(s); };
+            PlayFabController.PlayFabVCPurchase += bought;
+            pf.PurchaseWithVirtual(currency, item_id, price, PlayFabController.GA_EVENT_ITEMTYPE.cosmeticPurchase);
+        }
+    }
+
     public void ChangeColors(Color32 backing, Color32 fill)
     {
         this.backImg.color = backing;

@@ -33,6 +33,32 @@ public class PowerUp : MonoBehaviour
     protected IEnumerator action;
 
     /// <summary>
+    /// The ship takes a power-up from the course: it is held (inactive list) for later and hidden
+    /// with its collect effect and sound. It leaves the sector, which goes with its block.
+    /// </summary>
+    private void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (collision.gameObject.layer == 0 && collision.gameObject.GetComponent<Player>() && EndlessController.ec.levelActivePowerups.Remove(this))
+        {
+            EndlessController.ec.playerInactivePowerups.Add(this);
+            transform.SetParent(EndlessController.ec.transform);
+            cc2d.enabled = false;
+            glow.DOFade(0f, 0.2f);
+            icon.DOScale(0f, 0.2f);
+            collectPS.SetActive(true);
+            SoundFXController.s.PlaySound(enableFX);
+        }
+    }
+
+    /// <summary>
+    /// One destroyed on the course leaves the course's list.
+    /// </summary>
+    private void OnDestroy()
+    {
+        EndlessController.ec.levelActivePowerups.Remove(this);
+    }
+
+    /// <summary>
     /// The power-up becomes active: it joins the player's active list and its sound plays.
     /// </summary>
     public virtual void Use()

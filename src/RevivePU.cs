@@ -13,16 +13,19 @@ public class RevivePU : PowerUp
     public override void Use(GameObject deathFX, Vector3 deathPos, AudioClip deathSfx)
     {
         base.Use(deathFX, deathPos, deathSfx);
-        Player.p.DisableCollision();
-        Player.p.EnableSectorBreakMode(EndlessController.ec.spawnLocation.x, rise_speed);
-        action = ReviveCo();
+        action = Lift(rise_speed, revive_time);
         StartCoroutine(action);
     }
 
-    private IEnumerator ReviveCo()
+    /// <summary>
+    /// Lifts the ship back to the course's middle without collisions for revive_time real seconds,
+    /// then play resumes as after a sector break (RevivePanel revives this way too).
+    /// </summary>
+    public static IEnumerator Lift(float rise_speed, float revive_time)
     {
+        Player.p.DisableCollision();
+        Player.p.EnableSectorBreakMode(EndlessController.ec.spawnLocation.x, rise_speed);
         yield return new WaitForSecondsRealtime(revive_time);
-        action = null;
         Player.p.DisableSectorBreakMode();
     }
 }

@@ -1,10 +1,12 @@
 using DG.Tweening;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 
 /// <summary>
 /// Endless revive offer, made once per run after 75 m. The component stays disabled until the
-/// player enables it at death; while enabled it counts the offer down in real time.
+/// player enables it at death; while enabled it counts the offer down in real time. Accepting it
+/// shows a rewarded ad.
 /// </summary>
 public class RevivePanel : MonoBehaviour
 {
@@ -13,6 +15,11 @@ public class RevivePanel : MonoBehaviour
     public Image timer_bar;
 
     public float offer_time = 5f;
+
+    /// <summary>
+    /// How the ship is lifted back after a watched ad.
+    /// </summary>
+    public float rise_speed = 10f, revive_time = 1f;
 
     private float time_left;
     private bool offered;
@@ -46,14 +53,47 @@ public class RevivePanel : MonoBehaviour
             return;
         }
         time_left -= Time.unscaledDeltaTime;
-        if (time_left > 0)
+        if (time_left <= 0)
         {
-            return;
+            Result(ShowResult.Failed);
         }
+    }
+
+    /// <summary>
+    /// The accept tap: a rewarded ad, as for the credit boost; without one ready the run ends.
+    /// </summary>
+    public void Revive()
+    {
+        offered = false;
+        if (Advertisement.IsReady("rewardedVideo"))
+        {
+            Advertisement.Show("rewardedVideo", new ShowOptions { resultCallback = Result });
+        }
+        else
+        {
+            Result(ShowResult.Failed);
+        }
+    }
+
+    /// <summary>
+    /// The offer closes; a watched ad brings the ship back as a held revive does, anything else ends the run.
+    /// </summary>
+    private void Result(ShowResult result)
+    {
         offered = false;
         enabled = false;
         window.DOScale(0f, 0.2f).SetUpdate(true);
-        Player.p.dead = true;
-        ScoreController.sc.EndlessGoalReached();
+        if (result == ShowResult.Finished)
+        {
+            ScoreController.sc.hasRevived = true;
+            Player.p.skin_r.enabled = true;
+            Player.p.rb2d.simulated = true;
+            StartCoroutine(RevivePU.Lift(rise_speed, revive_time));
+        }
+        else
+        {
+            Player.p.dead = true;
+            ScoreController.sc.EndlessGoalReached();
+        }
     }
 }

@@ -39,6 +39,11 @@ public class ShopController : MonoBehaviour
         rocket_start = rocket.localPosition;
     }
 
+    private void Start()
+    {
+        AdjustAllVisualsNoSort();
+    }
+
     /// <summary>
     /// The events are static, so a pending wait is dropped when the shop goes away.
     /// </summary>

@@ -29,6 +29,27 @@ public class ShopItem : MonoBehaviour
     }
 
     /// <summary>
+    /// The tile's tap: it becomes the selected tile; an item not owned opens the item popup, an
+    /// owned one is equipped.
+    /// </summary>
+    public void Select()
+    {
+        ShopController.sc.DeselectBuyItem();
+        ShopController.sc.selected_item = this;
+        highlight.SetActive(true);
+        CosmeticItem item = FindItem(pf_item_id);
+        if (item.is_owned)
+        {
+            Equip();
+        }
+        else
+        {
+            ShopController.sc.ci_popup.gameObject.SetActive(true);
+            ShopController.sc.ci_popup.Open(item);
+        }
+    }
+
+    /// <summary>
     /// The player's own ship or trail with this id, or null.
     /// </summary>
     public static CosmeticItem FindItem(string id)

@@ -9,20 +9,16 @@ public class TopBar : MonoBehaviour
 
     public Canvas bundles_canvas;
 
-    public bool bundles_front;
-
     private void Awake()
     {
         tb = this;
     }
 
     /// <summary>
-    /// Flips the bundle panel's canvas one order in front of the top bar, or one behind it.
+    /// Brings the bundle panel's canvas one order in front of the top bar; the panel calls it on each open.
     /// </summary>
     public void ToggleBundlesFront()
     {
-        bundles_front = !bundles_front;
-        int bar_order = GetComponent<Canvas>().sortingOrder;
-        bundles_canvas.sortingOrder = bundles_front ? bar_order + 1 : bar_order - 1;
+        bundles_canvas.sortingOrder = GetComponent<Canvas>().sortingOrder + 1;
     }
 }

@@ -12,6 +12,19 @@ public class UpgradePanel : MonoBehaviour
     /// <summary>
     /// Each slider shows the owned share of its type's upgrades, e.g. 2 of 4 owned gives 0.5.
     /// </summary>
+    /// <summary>
+    /// The tap of an upgrade type (its slider's index) buys the next upgrade of that type not owned
+    /// yet, with credits; the bought one is equipped.
+    /// </summary>
+    public void Purchase(int type)
+    {
+        Upgrade next = Storage.st.pd.upgradeList.Find(u => u.upgrade_type == (Upgrade.UPGRADE_TYPE)type && !u.is_owned);
+        if (next != null)
+        {
+            Popup.p.Purchase(PlayFabController.VCURRENCY.CR, next.pf_item_id, next.price, Popup.p.ShowMessageUpgrade);
+        }
+    }
+
     public void SetupSliders()
     {
         for (int i = 0; i < sliders.Count; i++)

@@ -79,6 +79,7 @@ public class EndlessTests : GameTest
         var marker = Pre<EndlessPlayerMarker>();
         Trig<BoxCollider2D>(marker).size = new Vector2(8, 1);
         common = Pre<PowerUp>();
+        common.cc2d = Trig<CircleCollider2D>(common);
         rare = Pre<RevivePU>();
         rare.powerup_type = PowerUp.POWERUP_TYPE.RARE;
         endless = new GameObject("Course").AddComponent<EndlessController>();
@@ -277,6 +278,56 @@ public class EndlessTests : GameTest
         Assert.Equal("80m", endPanel.complete_text.text);
         Assert.Equal(80, Controller.c.current_level.best_time);
         Assert.Single(Advertisement.StandInShown);
+    }
+
+    [Fact]
+    public void TheShipTakesAPowerUpFromTheCourseAndHoldsIt()
+    {
+        Load();
+        PowerUp pu = endless.levelActivePowerups.Find(p => p.GetType() == typeof(PowerUp));
+        player.gameObject.layer = 15; // not the ship's layer: nothing is taken
+        player.transform.position = pu.transform.position;
+        Engine.Run(0.05f);
+        Assert.Contains(pu, endless.levelActivePowerups);
+        player.gameObject.layer = 0;
+        player.transform.position = V(5);
+        Engine.Run(0.05f);
+        player.transform.position = pu.transform.position;
+        Engine.Run(0.3f);
+        Assert.Equal(new[] { pu }, endless.playerInactivePowerups);
+        Assert.DoesNotContain(pu, endless.levelActivePowerups);
+        Assert.Equal((true, 0f, 1), (pu.collectPS.activeSelf, pu.glow.color.a, Played(pu.enableFX)));
+
+        endless.SetupBlock(); // the old block goes, the held power-up stays
+        Engine.Frame();
+        List<PowerUp> left = endless.levelActivePowerups.ToList();
+        Assert.True(pu != null && left.Count > 0);
+        endless.SetupBlock(); // with the power-ups left on it
+        Engine.Frame();
+        Assert.All(left, p => Assert.DoesNotContain(p, endless.levelActivePowerups));
+    }
+
+    [Fact]
+    public void AcceptingTheReviveOfferWatchesAnAdAndLiftsTheShip()
+    {
+        Load();
+        score.StartEndless();
+        Advertisement.StandInReady = false;
+        Die(85);
+        endless.rev_panel.Revive(); // no ad ready: the run ends
+        Assert.True(player.dead && !endless.rev_panel.enabled);
+
+        endless.Resart();
+        Engine.Run(0.05f);
+        score.StartEndless();
+        Advertisement.StandInReady = true;
+        Die(85);
+        endless.rev_panel.Revive();
+        Engine.Run(0.1f);
+        Assert.True(score.hasRevived && player.breakMode && player.skin_r.enabled && player.rb2d.simulated && !endless.rev_panel.enabled);
+        Engine.Run(1.2f);
+        Assert.False(player.breakMode || player.dead);
+        Assert.Equal(new[] { "rewardedVideo" }, Advertisement.StandInShown);
     }
 
     [Fact]

@@ -17,7 +17,12 @@ public class ShopTests : GameTest
     static PlayFabController Pf => PlayFabController.playfab_control;
     static CosmeticItem Cos(string id) => ShopItem.FindItem(id);
     static PlayFab.StandIn.Player Acc => PlayFabServer.Session;
-    static Popup Pop() => Fill(New<Image>("Popup").gameObject.AddComponent<Popup>());
+    static Popup Pop()
+    {
+        Popup p = Fill(New<Image>("Popup").gameObject.AddComponent<Popup>());
+        Engine.Frame();
+        return p;
+    }
 
     static Player Ship(bool preview)
     {
@@ -215,7 +220,8 @@ public class ShopTests : GameTest
         InfoBox ib = Fill(New<InfoBox>());
         TopBarMenu tbm = New<TopBarMenu>();
         tbm.panels = new List<RectTransform> { New<RectTransform>() };
-        New<Canvas>().gameObject.AddComponent<TopBar>().bundles_canvas = New<Canvas>();
+        TopBar tb = New<Canvas>().gameObject.AddComponent<TopBar>();
+        tb.bundles_canvas = New<Canvas>();
         BundlePanel bp = Fill(New<BundlePanel>());
         bp.notif_rect.localScale = Vector3.zero;
         foreach (string id in new[] { "cb001", "gb001" })
@@ -239,7 +245,7 @@ public class ShopTests : GameTest
         bp.Open();
         Assert.Equal("$4.99", bp.packs[0].price.text);
         Engine.Run(1f);
-        Assert.True(bp.is_open && bp.packs[0].displayed && bp.backing.enabled && Controller.c.bundleNotification);
+        Assert.True(bp.is_open && bp.packs[0].displayed && bp.backing.enabled && Controller.c.bundleNotification && tb.bundles_canvas.sortingOrder == 1);
         Assert.False(tbm.panels[0].gameObject.activeSelf || bp.notif_rect.localScale.y > 0);
 
         bp.DisplayPreviousPack();
@@ -259,7 +265,7 @@ public class ShopTests : GameTest
         bp.packs[0].price.text = "x";
         bp.Open();
         Engine.Run(1f);
-        Assert.Equal("x", bp.packs[0].price.text);
+        Assert.Equal(("x", 1), (bp.packs[0].price.text, tb.bundles_canvas.sortingOrder)); // in front on every open
         UnityIAPManager.unityiap_manager.OnPurchaseClicked("cb001");
         Engine.Run(1f);
         Assert.False(bp.is_open);
@@ -291,8 +297,6 @@ public class ShopTests : GameTest
         Assert.True(Boot());
         Shop();
         Popup p = Popup.p;
-        UpgradePanel up = New<UpgradePanel>();
-        up.sliders = new List<Slider> { New<Slider>(), New<Slider>() };
 
         p.Open();
         Assert.True(p.popupActive && p.black_fade.enabled && p.title.text == "Purchasing...");
@@ -316,9 +320,6 @@ public class ShopTests : GameTest
         Assert.Equal("Not Enough Gems", p.msg.text);
         Engine.Run(2.1f);
 
-        Pd.upgradeList[1].is_owned = true;
-        p.ShowMessageUpgrade("Successful Purchase!");
-        Assert.Equal((1f, 0.5f), (up.sliders[0].value, up.sliders[1].value));
         p.ShowMessageLevelPack("Purchase failed!");
         Assert.Equal("Purchase Failed!", p.msg.text);
         p.ShowMessagePowerup("Connected!");
@@ -329,6 +330,69 @@ public class ShopTests : GameTest
         Color32 c1 = new Color32(1, 2, 3, 255), c2 = new Color32(4, 5, 6, 255);
         p.ChangeColors(c1, c2);
         Assert.Equal(((Color)c1, (Color)c2), (p.backImg.color, p.fillImg.color));
+    }
+
+    [Fact]
+    public void TappingATileSelectsItThenOpensTheItemOrEquipsIt()
+    {
+        Assert.True(Boot());
+        var sc = Shop();
+        ShopItem sk1 = sc.items[0], sk2 = sc.items[1];
+        Assert.True(sk1.owned_mark.activeSelf && sk1.equipped_mark.activeSelf && !sk2.owned_mark.activeSelf);
+        sc.ci_popup.gameObject.SetActive(false);
+        sk2.Select();
+        Assert.True(sk2.highlight.activeSelf && sc.ci_popup.is_open && sc.ci_popup.gameObject.activeSelf);
+        Assert.Equal((sk2, "1000"), (sc.selected_item, sc.ci_popup.item_price.text));
+        Cos("sk002").is_owned = true;
+        sk1.Select();
+        sk2.Select();
+        Assert.False(sk1.highlight.activeSelf || sk1.equipped_mark.activeSelf);
+        Assert.Equal((Cos("sk002"), "sk002", true), (Pd.equippedSkin, Player.p.skin_r.vectorGraphics.name, sk2.equipped_mark.activeSelf));
+    }
+
+    [Fact]
+    public void BuyingALevelPackWithGemsOpensItsLevels()
+    {
+        Assert.True(Boot());
+        Popup pop = Pop();
+        LevelPack pack = Pd.levelPackList.Find(l => l.pf_item_id == "lp002");
+        BuyLevelPackButton b = Fill(New<BuyLevelPackButton>());
+        b.UpdateButton(pack);
+        b.Purchase();
+        Assert.Equal("Not Enough Gems", pop.msg.text);
+        Engine.Run(2.1f);
+        Acc.Currency["GE"] = Pd.gems = 60;
+        Pf.logged_in = false;
+        b.Purchase();
+        Assert.True(Engine.RunUntil(() => pop.msg.text == "Connected", 2));
+        Engine.Run(2.1f);
+        b.Purchase();
+        Assert.True(Engine.RunUntil(() => pop.msg.text == "Successful Purchase!", 2));
+        Assert.Equal((10, 10, true, true), (Acc.Currency["GE"], Pd.gems, Acc.HasItem("lp002"), pack.is_owned));
+
+        GameObject g = new GameObject("LevelEnd");
+        g.SetActive(false);
+        Controller.c.current_level = Storage.st.FindLevel("P12");
+        g.AddComponent<ScoreController>().OpenNextLevel();
+        Engine.Frame();
+        Assert.Equal("P13", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void BuyingAnUpgradeWithCreditsEquipsItAndFillsItsSlider()
+    {
+        Assert.True(Boot());
+        Popup pop = Pop();
+        UpgradePanel up = Fill(New<UpgradePanel>());
+        up.sliders.AddRange(new[] { New<Slider>(), New<Slider>() });
+        up.Purchase(0);
+        Assert.Equal("Not Enough Credits", pop.msg.text);
+        Engine.Run(2.1f);
+        Acc.Currency["CR"] = Pd.currency = 600;
+        up.Purchase(0);
+        Assert.True(Engine.RunUntil(() => pop.msg.text == "Successful Purchase!", 2));
+        Assert.Equal((100, 100, 1f, 0.5f), (Acc.Currency["CR"], Pd.currency, up.sliders[0].value, up.sliders[1].value));
+        Assert.Equal("up001", Pd.equippedUpgrades.Find(u => u.upgrade_type == Upgrade.UPGRADE_TYPE.SPEED).pf_item_id);
     }
 
     [Fact]
