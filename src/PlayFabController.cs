@@ -1555,6 +1555,7 @@ public class PlayFabController : MonoBehaviour
 		PlayFabClientAPI.LoginWithFacebook(request, result =>
 		{
 			print("Successfully logged into facebook account");
+			playfab_id = result.PlayFabId;
 			GetAccountInfo();
 			if (link)
 			{

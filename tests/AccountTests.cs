@@ -209,6 +209,14 @@ public class AccountTests : GameTest
         Engine.Run(0.3f);
         Assert.Equal(linked.FacebookId, Pf.fb_id);
         Assert.Equal(new[] { "Design:Facebook:Login:Confirmed" }, Ga);
+
+        // The around board's own row, the one LeaderboardPanel marks, is the signed-in account's.
+        GameObject row = Fill(New<PlayerRecord>()).gameObject;
+        row.SetActive(false);
+        LeaderboardPanel lp = Fill(New<LeaderboardPanel>());
+        lp.record_prefab = row;
+        Engine.Run(0.3f);
+        Assert.Equal((linked.Id, "Robin"), (Pf.playfab_id, lp.records[lp.around_list.FindIndex(e => e.PlayFabId == Pf.playfab_id)].player_name.text));
     }
 
     [Fact]
