@@ -60,10 +60,14 @@ public class RevivePanel : MonoBehaviour
     }
 
     /// <summary>
-    /// The accept tap: a rewarded ad, as for the credit boost; without one ready the run ends.
+    /// The accept tap, once per offer: a rewarded ad, as for the credit boost; without one ready the run ends.
     /// </summary>
     public void Revive()
     {
+        if (!offered)
+        {
+            return;
+        }
         offered = false;
         if (Advertisement.IsReady("rewardedVideo"))
         {

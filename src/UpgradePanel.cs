@@ -10,9 +10,6 @@ public class UpgradePanel : MonoBehaviour
     public List<Slider> sliders;
 
     /// <summary>
-    /// Each slider shows the owned share of its type's upgrades, e.g. 2 of 4 owned gives 0.5.
-    /// </summary>
-    /// <summary>
     /// The tap of an upgrade type (its slider's index) buys the next upgrade of that type not owned
     /// yet, with credits; the bought one is equipped.
     /// </summary>
@@ -25,6 +22,9 @@ public class UpgradePanel : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Each slider shows the owned share of its type's upgrades, e.g. 2 of 4 owned gives 0.5.
+    /// </summary>
     public void SetupSliders()
     {
         for (int i = 0; i < sliders.Count; i++)

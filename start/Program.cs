@@ -5,8 +5,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The start: plays the engine's part for the first scene, runs frames until the intro has handed
-/// over and the login chain has finished, then quits the application (the save is written) and exits. `--intro` plays the full intro, `--offline`
-/// makes the game server unreachable.
+/// over and the login chain has finished, then quits the application (the save is written) and
+/// exits. `--intro` plays the full intro, `--offline` makes the game server unreachable.
 /// </summary>
 public static class Program
 {

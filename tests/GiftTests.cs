@@ -19,10 +19,6 @@ public class GiftTests : GameTest
 
     private static (int, int) Balance => (PlayFabServer.Session.Currency["CR"], PlayFabServer.Session.Currency["GE"]);
 
-    private static DailyAd NewDailyAd() => Fill(New<DailyAd>());
-
-    private static GiftButton NewGiftButton() => Fill(New<GiftButton>());
-
     /// <summary>The due time of the player's explore gift on the server, read by the client.</summary>
     private static void ExploreDueIn(double seconds)
     {
@@ -77,7 +73,7 @@ public class GiftTests : GameTest
     public void DailyAd()
     {
         Assert.True(Boot());
-        DailyAd ad = NewDailyAd();
+        DailyAd ad = Fill(New<DailyAd>());
         Engine.Run(0.5f);
         Assert.True(ad.et.enabled);
         Assert.Equal("0/3 Today", ad.amountWatched.text);
@@ -102,7 +98,7 @@ public class GiftTests : GameTest
         var acc = PlayFabServer.Session;
         acc.AdDay = PlayFabServer.Now.Date;
         acc.AdCount = 2;
-        DailyAd ad = NewDailyAd();
+        DailyAd ad = Fill(New<DailyAd>());
         Engine.Run(0.5f);
         Assert.Equal("2/3 Today", ad.amountWatched.text);
 
@@ -127,7 +123,7 @@ public class GiftTests : GameTest
 
         // A second button takes the cached answer and does not ask the server.
         acc.AdCount = 0;
-        DailyAd again = NewDailyAd();
+        DailyAd again = Fill(New<DailyAd>());
         Engine.Run(0.5f);
         Assert.Equal("3/3 Today", again.amountWatched.text);
         Assert.False(again.et.enabled);
@@ -138,7 +134,7 @@ public class GiftTests : GameTest
     {
         Assert.True(Boot());
         ExploreDueIn(3.5);
-        GiftButton gb = NewGiftButton();
+        GiftButton gb = Fill(New<GiftButton>());
         Engine.Frame();
         Assert.Matches(@"^<#FFFFFF>00:00:0[1-3]</color>$", gb.text.text);
 
@@ -162,7 +158,7 @@ public class GiftTests : GameTest
     public void GiftButtonWithoutExploreData()
     {
         Assert.True(Boot(false));
-        GiftButton gb = NewGiftButton();
+        GiftButton gb = Fill(New<GiftButton>());
         InfoBox ib = Fill(New<InfoBox>());
         Engine.Frame();
         Assert.Equal("Searching...", gb.text.text);

@@ -6,7 +6,8 @@
 //                                         ErrorMessage "Cannot resolve destination host"), which the game reads as "offline".
 //   TimeSpan ClockOffset { get; set; }    added to DateTime.UtcNow for every time rule (daily statistic resets, daily gift,
 //                                         explore gift, 3 ads a day); DateTime Now { get; } is that clock (UTC).
-//   void Reset()                          reload the title file (<app folder>/PlayFab/title.json, read on first use too), drop players and session, clear the queue,
+//   void Reset()                          reload the title file (<app folder>/PlayFab/title.json, also read on
+//                                         first use), drop players and session, clear the queue,
 //                                         Reachable = true, ClockOffset = 0.
 //   int Pending { get; }                  answers waiting for delivery on a later frame.
 //   Player Session { get; }               the logged-in player (null before a login).

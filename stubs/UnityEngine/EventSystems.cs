@@ -5,7 +5,8 @@
 //   first live one found.
 // - eventSystem.SetPointerOverGameObject(pointerId, over): which pointers (touch fingerIds) are over UI;
 //   IsPointerOverGameObject(pointerId) reads it. Initially no pointer is over UI.
-// - A host delivers pointer events through EventTrigger.OnPointerUp; as in the engine, a disabled trigger or one on an inactive object ignores them.
+// - A host delivers pointer events through EventTrigger.OnPointerUp; as in the engine, a disabled
+//   trigger or one on an inactive object ignores them.
 using System.Collections.Generic;
 using UnityEngine.Events;
 

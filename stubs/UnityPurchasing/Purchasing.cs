@@ -169,7 +169,8 @@ namespace UnityEngine.Purchasing
     /// The billing stand-in. Its product table holds the real-money products (ids and USD prices of
     /// the shared id list). Every purchase answers unpaid (PaymentDeclined) unless the host called
     /// MarkNextPurchasePaid() first; a paid one reaches ProcessPurchase with a Google Play style
-    /// receipt whose order id (= transactionID) is unique. Signature(json) gives the signature the store puts next to a receipt json.
+    /// receipt whose order id (= transactionID) is unique. Signature(json) gives the signature the
+    /// store puts next to a receipt json.
     /// </summary>
     public static class StandInStore
     {
