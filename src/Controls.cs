@@ -46,8 +46,9 @@ public class Controls : MonoBehaviour
     private void Update()
     {
         Player player = GetComponent<Player>();
-        bool touching = Input.touchCount > 0 && Input.GetTouch(Input.touchCount - 1).phase < TouchPhase.Ended;
-        if (touching && !held_down && !disabled && !player.dead && Input.GetTouch(Input.touchCount - 1).phase == TouchPhase.Began)
+        TouchPhase phase = Input.touchCount > 0 ? Input.GetTouch(Input.touchCount - 1).phase : TouchPhase.Ended;
+        bool touching = phase < TouchPhase.Ended;
+        if (phase == TouchPhase.Began && !held_down && !disabled && !player.dead)
         {
             held_down = true;
             StartSlowMo();

@@ -128,11 +128,11 @@ namespace UnityEngine
             SendToRunning("OnApplicationQuit", null);
         }
 
-        private static void SendToRunning(string message, object arg)
+        private static void SendToRunning(string message, object arg, bool startedOnly = false)
         {
             foreach (MonoBehaviour mb in LiveBehaviours())
             {
-                if (IsRunning(mb))
+                if ((mb.started || !startedOnly) && IsRunning(mb))
                 {
                     SendMessage(mb, message, arg);
                 }
@@ -174,13 +174,7 @@ namespace UnityEngine
 
         private static void SendToStarted(string message)
         {
-            foreach (MonoBehaviour mb in LiveBehaviours())
-            {
-                if (mb.started && IsRunning(mb))
-                {
-                    SendMessage(mb, message, null);
-                }
-            }
+            SendToRunning(message, null, true);
         }
 
         private static List<MonoBehaviour> LiveBehaviours()
