@@ -47,11 +47,12 @@ public class BuyLevelPackButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Buys the pack in the currency of its catalog price; a bought pack opens its levels.
+    /// Buys the pack in the currency of its catalog price; a bought pack opens its levels. Before
+    /// the catalog has loaded (logged out) the Popup connects first.
     /// </summary>
     public void Purchase()
     {
-        bool gems = VirtualCurrencyStore.vcs.Catalog.Find(i => i.ItemId == pack.pf_item_id).VirtualCurrencyPrices.ContainsKey("GE");
+        bool gems = VirtualCurrencyStore.vcs.Catalog?.Find(i => i.ItemId == pack.pf_item_id)?.VirtualCurrencyPrices.ContainsKey("GE") == true;
         Popup.p.Purchase(gems ? PlayFabController.VCURRENCY.GE : PlayFabController.VCURRENCY.CR, pack.pf_item_id, pack.price, Popup.p.ShowMessageLevelPack);
     }
 

@@ -9,6 +9,11 @@ public class UpgradePanel : MonoBehaviour
 {
     public List<Slider> sliders;
 
+    private void Start()
+    {
+        SetupSliders();
+    }
+
     /// <summary>
     /// The tap of an upgrade type (its slider's index) buys the next upgrade of that type not owned
     /// yet, with credits; the bought one is equipped.

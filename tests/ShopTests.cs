@@ -353,19 +353,20 @@ public class ShopTests : GameTest
     [Fact]
     public void BuyingALevelPackWithGemsOpensItsLevels()
     {
-        Assert.True(Boot());
+        PlayFabServer.AddPlayer("Robin", SystemInfo.deviceUniqueIdentifier);
+        Assert.True(Boot(false));
+        PlayFabServer.Reachable = true;
         Popup pop = Pop();
         LevelPack pack = Pd.levelPackList.Find(l => l.pf_item_id == "lp002");
         BuyLevelPackButton b = Fill(New<BuyLevelPackButton>());
         b.UpdateButton(pack);
         b.Purchase();
+        Assert.True(Engine.RunUntil(() => pop.msg.text == "Connected", 2));
+        Engine.Run(2.1f);
+        b.Purchase();
         Assert.Equal("Not Enough Gems", pop.msg.text);
         Engine.Run(2.1f);
         Acc.Currency["GE"] = Pd.gems = 60;
-        Pf.logged_in = false;
-        b.Purchase();
-        Assert.True(Engine.RunUntil(() => pop.msg.text == "Connected", 2));
-        Engine.Run(2.1f);
         b.Purchase();
         Assert.True(Engine.RunUntil(() => pop.msg.text == "Successful Purchase!", 2));
         Assert.Equal((10, 10, true, true), (Acc.Currency["GE"], Pd.gems, Acc.HasItem("lp002"), pack.is_owned));
@@ -385,6 +386,8 @@ public class ShopTests : GameTest
         Popup pop = Pop();
         UpgradePanel up = Fill(New<UpgradePanel>());
         up.sliders.AddRange(new[] { New<Slider>(), New<Slider>() });
+        Engine.Frame();
+        Assert.Equal((0.5f, 0.5f), (up.sliders[0].value, up.sliders[1].value));
         up.Purchase(0);
         Assert.Equal("Not Enough Credits", pop.msg.text);
         Engine.Run(2.1f);
