@@ -52,7 +52,7 @@ public class BuyLevelPackButton : MonoBehaviour
     /// </summary>
     public void Purchase()
     {
-        bool gems = VirtualCurrencyStore.vcs.Catalog?.Find(i => i.ItemId == pack.pf_item_id)?.VirtualCurrencyPrices.ContainsKey("GE") == true;
+        bool gems = VirtualCurrencyStore.vcs.Catalog.Find(i => i.ItemId == pack.pf_item_id)?.VirtualCurrencyPrices.ContainsKey("GE") == true;
         Popup.p.Purchase(gems ? PlayFabController.VCURRENCY.GE : PlayFabController.VCURRENCY.CR, pack.pf_item_id, pack.price, Popup.p.ShowMessageLevelPack);
     }
 
