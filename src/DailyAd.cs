@@ -73,8 +73,6 @@ public class DailyAd : MonoBehaviour
 		{
 			ShowOptions options = new ShowOptions();
 			options.resultCallback = HandleShowResult;
-			// WatchAd is sent before the ad is shown, so it is sent whatever the result.
-			PlayFabController.playfab_control.RunDailyAds("WatchAd");
 			Advertisement.Show("rewardedVideo", options);
 		}
 		else
@@ -87,6 +85,8 @@ public class DailyAd : MonoBehaviour
 	private void HandleShowResult(ShowResult result)
 	{
 		string sceneName = SceneManager.GetActiveScene().name;//using SceneManager.GetActiveScene().name instead of Controller.c.current_level.scene_name because by the time that AD is completed Controller.c.current_level.scene_name == "menu_scene"
+		// Only a finished ad counts as a daily watch; otherwise the check-in re-enables the button.
+		PlayFabController.playfab_control.RunDailyAds(result == ShowResult.Finished ? "WatchAd" : "CheckInAds");
 		switch (result)
 		{
 			// Only Finished grants the 1000 CR. Skipped neither grants nor logs.

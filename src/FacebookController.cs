@@ -120,8 +120,8 @@ public class FacebookController : MonoBehaviour
 
     public void Login(FacebookDelegate<ILoginResult> cb){
         // When already logged in, no dialog opens and cb is never called. Instead, cb is matched
-        // against three callbacks by delegate equality, which holds for the same method on the
-        // same object. LoginCallback and InviteCallback match none, so they do nothing here.
+        // against four callbacks by delegate equality, which holds for the same method on the
+        // same object. LoginCallback matches none, so it does nothing here.
         if (!FB.IsLoggedIn)
         {
             print("Loggin into Facebook");
@@ -152,6 +152,11 @@ public class FacebookController : MonoBehaviour
             print("Already Linked just logging into facebook playfab account");
             aToken = AccessToken.CurrentAccessToken.TokenString;
             PlayFabController.playfab_control.LoginWithFacebook(aToken, false);
+        }
+
+        else if (cb == new FacebookDelegate<ILoginResult>(InviteCallback))
+        {
+            InviteFriends();
         }
     }
 

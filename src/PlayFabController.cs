@@ -412,13 +412,13 @@ public class PlayFabController : MonoBehaviour
             }
             else
             {
-                if (Storage.st.pd.currency > 0)
+                if (Storage.st.pd.currency > result.VirtualCurrency["CR"])
                 {
-                    UpdateServerCurrency(PlayFabController.VCURRENCY.CR, Storage.st.pd.currency);
+                    UpdateServerCurrency(PlayFabController.VCURRENCY.CR, Storage.st.pd.currency - result.VirtualCurrency["CR"]);
                 }
-                if (Storage.st.pd.gems > 0)
+                if (Storage.st.pd.gems > result.VirtualCurrency["GE"])
                 {
-                    UpdateServerCurrency(PlayFabController.VCURRENCY.GE, Storage.st.pd.gems);
+                    UpdateServerCurrency(PlayFabController.VCURRENCY.GE, Storage.st.pd.gems - result.VirtualCurrency["GE"]);
                 }
             }
 			CheckUserInv(playerItems);
@@ -495,7 +495,7 @@ public class PlayFabController : MonoBehaviour
 				else if (pair.Key == "rewardAd")
 				{
 					int ra_i = Convert.ToInt32(pair.Value);
-					Storage.st.pd.vc_firstTimeReward = ra_i;
+					Storage.st.pd.vc_adReward = ra_i;
 				}
 				else if (pair.Key == "maxSecondsRewarded")
 				{
@@ -1058,7 +1058,7 @@ public class PlayFabController : MonoBehaviour
 			   {
 					  return e.Position == 0;
 				  });
-				best_challenge_time = top_entry.StatValue / -10000;
+				best_challenge_time = top_entry.StatValue / -10000f;
 			}
 			if (PlayFabChallengeLeaderboard != null)
 			{

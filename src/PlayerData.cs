@@ -38,6 +38,7 @@ public class PlayerData
     public int vc_maxSecondsRewarded;
     public float vc_rewardPerSec;
     public int vc_firstTimeReward;
+    public int vc_adReward;
     /// <summary>
     /// Seconds of play between interstitial ads.
     /// </summary>

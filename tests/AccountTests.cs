@@ -87,6 +87,7 @@ public class AccountTests : GameTest
         PlayFabServer.SetTitleData("creditBoostWait", "450");
         PlayFabServer.SetTitleData("advertisements", "{\"adWaitTime\": 90}");
         PlayFabServer.SetTitleData("challengeSceneName", "4");
+        PlayFabServer.SetTitleData("rewardAd", "30");
         BootScene.Load(false);
         Assert.True(Engine.RunUntil(() => PlayFabServer.Session != null, 5f));
         Account me = PlayFabServer.Session;
@@ -99,7 +100,7 @@ public class AccountTests : GameTest
         Assert.Equal(me.Id, Pf.playfab_id);
         Assert.Equal(new[] { Device }, me.AndroidDeviceIds);
         Assert.Equal((250, 7), (Pd.currency, Pd.gems));
-        Assert.Equal((0.5f, 14400, 90f), (Pd.vc_rewardPerSec, Pd.vc_maxSecondsRewarded, Pd.adWaitTime));
+        Assert.Equal((0.5f, 14400, 90f, 100, 30), (Pd.vc_rewardPerSec, Pd.vc_maxSecondsRewarded, Pd.adWaitTime, Pd.vc_firstTimeReward, Pd.vc_adReward));
         Assert.Equal(450f, Controller.c.CREDIT_BOOST_WAIT);
         Assert.Equal(PlayFabServer.StatisticVersion("ChallengeBoard"), Pf.leaderboardVersion);
         Assert.Equal(PlayFabServer.StatisticVersion("EndlessBoard"), Pf.endlessLBVersion);
@@ -130,6 +131,15 @@ public class AccountTests : GameTest
         Assert.True(Pd.levelPackList.Find(l => l.pf_item_id == "lp021").is_owned);
         Assert.False(Pd.levelPackList.Find(l => l.pf_item_id == "lp022").is_owned);
         Assert.True(Pd.adsIAP && Pd.twocreditsIAP && Pf.playfabAdItem && Pf.playfabDoubleItem);
+
+        // With the vendor id fix the local balance goes to the server once, however often the inventory loads.
+        Pf.vendoridfix = true;
+        Pd.currency = 90;
+        Pf.INIT_Inventory();
+        Engine.Run(0.2f);
+        Pf.INIT_Inventory();
+        Engine.Run(0.2f);
+        Assert.Equal(90, me.Currency["CR"]);
     }
 
     [Fact]
@@ -251,7 +261,8 @@ public class AccountTests : GameTest
         Engine.Run(0.3f);
         Fb.Login(Fb.InviteCallback);
         Engine.Run(0.3f);
-        Assert.Equal(new[] { "Design:Facebook:Login:Cancelled", "Design:Facebook:Invite:Confirmed", "Design:FacebookInvite:Confirmed:2" }, Ga);
+        Assert.Equal(new[] { "Design:Facebook:Login:Cancelled", "Design:Facebook:Invite:Confirmed", "Design:FacebookInvite:Confirmed:2",
+            "Design:FacebookInvite:Cancelled:0" }, Ga);
         Assert.Equal("Robin", Fb.name);
     }
 

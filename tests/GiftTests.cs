@@ -114,12 +114,15 @@ public class GiftTests : GameTest
         (int cr, int ge) = Balance;
         ad.WatchDailyAd();
         Engine.Run(0.5f);
-        Assert.Equal(3, acc.AdCount);
-        Assert.Equal("3/3 Today", ad.amountWatched.text);
-        Assert.False(ad.et.enabled);
+        Assert.Equal((2, "2/3 Today", true), (acc.AdCount, ad.amountWatched.text, ad.et.enabled));
         Assert.Equal((cr, ge), Balance);
         Assert.Contains("Design:DailyAd:BA1:failed", GameAnalytics.Events);
         Assert.DoesNotContain("Design:DailyAd:BA1:finished", GameAnalytics.Events);
+
+        Advertisement.StandInResult = ShowResult.Finished;
+        ad.WatchDailyAd();
+        Engine.Run(0.5f);
+        Assert.Equal((3, "3/3 Today", false), (acc.AdCount, ad.amountWatched.text, ad.et.enabled));
 
         // A second button takes the cached answer and does not ask the server.
         acc.AdCount = 0;
