@@ -27,7 +27,7 @@ public class CapacityUI : MonoBehaviour
         rect.DOShakeRotation(0.5f, 90f, 8, 90, true).OnComplete(SetRotation);
     }
     public void SetRotation() {
-        rect.rotation = new Quaternion(0f, 0f, 0f, 0f);
+        rect.rotation = Quaternion.identity;
     }
     public void Show()
     {

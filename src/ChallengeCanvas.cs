@@ -47,10 +47,6 @@ public class ChallengeCanvas : MonoBehaviour
 
     void Start () {
         cc = this;
-        //Add PlayFab Stuff
-        PlayFabController.PlayFabChallengeLeaderboard += GenerateTopTen;
-        PlayFabController.PlayFabFriendChallengeLeaderboard += GenerateFriendsList;
-        PlayFabController.PlayFabYesterdaysChallengeLeaderboard += GenerateYesterdaysTopTen;
 
         // The flag is set before the request returns, so a tab switch during loading shows an
         // empty list instead of sending a second request.
@@ -65,9 +61,16 @@ public class ChallengeCanvas : MonoBehaviour
         }
     }
 
+    void OnEnable()
+    {
+        //Add PlayFab Stuff
+        PlayFabController.PlayFabChallengeLeaderboard += GenerateTopTen;
+        PlayFabController.PlayFabFriendChallengeLeaderboard += GenerateFriendsList;
+        PlayFabController.PlayFabYesterdaysChallengeLeaderboard += GenerateYesterdaysTopTen;
+    }
+
     /// <summary>
-    /// Unsubscribing here pairs with the subscriptions in Start. Start runs only once, so after the
-    /// canvas is disabled and enabled again it no longer gets leaderboard events.
+    /// Unsubscribing here pairs with the subscriptions in OnEnable.
     /// </summary>
     void OnDisable()
     {
@@ -254,14 +257,13 @@ public class ChallengeCanvas : MonoBehaviour
 
     public void ShowIcon(){
         loading_icon.DOScale(1,0.1f);
-        // Adds 90 degrees per second on the local Z axis and loops forever. HideIcon only scales
-        // the icon down, so the rotation tween keeps running, and each ShowIcon call adds another
-        // one.
+        // Adds 90 degrees per second on the local Z axis and loops until HideIcon kills it.
         loading_icon.DORotate(new Vector3(0,0,90),1,RotateMode.LocalAxisAdd).SetLoops(-1);
 
     }
 
     public void HideIcon(){
+        loading_icon.DOKill();
         loading_icon.DOScale(0,0.1f);
 
     }

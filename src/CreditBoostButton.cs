@@ -159,7 +159,7 @@ public class CreditBoostButton : MonoBehaviour {
     	{
     		type = "Tracks";
     	}
-    	// Skipped results fall through with no event and no final panel.
+    	// Skipped results send no event.
     	switch (result)
     	{
     		case ShowResult.Finished:
@@ -172,6 +172,9 @@ public class CreditBoostButton : MonoBehaviour {
             break;
 	    	case ShowResult.Failed:
 	    	GameAnalyticsController.ga_control.DesignEvent("BoostAd:"+type+":failed");
+            EndPanel.ep.ShowFinalPanel();
+            break;
+	    	case ShowResult.Skipped:
             EndPanel.ep.ShowFinalPanel();
             break;
     	}

@@ -10,8 +10,9 @@ public class CreditNotification : MonoBehaviour
     public bool is_showing = false;
     public void Pickup(int cred_amount)
     {
-        // Reset first so tweens left from an earlier notice are killed and every piece grows again
-        // from zero scale.
+        // Stop an earlier notice and reset first, so its tweens are killed and every piece grows
+        // again from zero scale.
+        StopAllCoroutines();
         Reset();
         ps.GetComponent<UnscaledTimeParticles>().enabled = true;
         StartCoroutine(pickupCO(cred_amount));

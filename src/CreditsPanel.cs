@@ -256,14 +256,14 @@ public class CreditsPanel : MonoBehaviour
     public void FreeCreditsBooster(PointerEventData data)
     {
         print("Free boost called");
-        // Close the popup, apply the boost, and claim the reward on PlayFab. This panel's pr is
-        // marked collected locally.
+        // Close the popup, apply the boost, and claim the reward on PlayFab. The boost button's pr
+        // is marked collected locally.
         next_button_rect.DOScale(0f, 0.4f);
         darkScreen.GetComponent<Image>().DOFade(0f, 0.2f);
         freeBoostPopup.DOScaleY(0f, 0.2f);
         CreditBoostButton.cbb.FreeBoost();
         PlayFabController.playfab_control.RequestPlayerReward(CreditBoostButton.cbb.pr.id);
-        this.pr.collected = true;
+        CreditBoostButton.cbb.pr.collected = true;
     }
 
     /// <summary>

@@ -48,7 +48,7 @@ public class CustomArrow : MonoBehaviour
 			{
 				moveTime = .5f;
 				waitTime = .25f;
-				resetPosTime = .75f;
+				resetPosTime = .075f;
 			}
 			break;
 

@@ -79,10 +79,6 @@ public class EndlessCanvas : MonoBehaviour
 	private void Start()
 	{
 		enc = this;
-		PlayFabController.PlayFabEndlessLeaderboard += GenerateTopTen;
-		PlayFabController.PlayFabEndlessLeaderboardAllTime += GenerateAllTime;
-		PlayFabController.PlayFabFriendEndlessLeaderboard += GenerateFriendsList;
-		PlayFabController.PlayFabYesterdaysEndlessLeaderboard += GenerateYesterdaysTopTen;
 		// Set before the request goes out, so DisplayCategory("topten") does not request again
 		// while this first request is pending.
 		has_top_ten = true;
@@ -90,9 +86,17 @@ public class EndlessCanvas : MonoBehaviour
 		PlayFabController.playfab_control.GetTopTenEndless(50);
 	}
 
+	private void OnEnable()
+	{
+		PlayFabController.PlayFabEndlessLeaderboard += GenerateTopTen;
+		PlayFabController.PlayFabEndlessLeaderboardAllTime += GenerateAllTime;
+		PlayFabController.PlayFabFriendEndlessLeaderboard += GenerateFriendsList;
+		PlayFabController.PlayFabYesterdaysEndlessLeaderboard += GenerateYesterdaysTopTen;
+	}
+
 	/// <summary>
 	/// The events are static, so they would keep calling this object after it is disabled unless
-	/// removed here.
+	/// removed here; OnEnable adds them back.
 	/// </summary>
 	private void OnDisable()
 	{
@@ -281,12 +285,13 @@ public class EndlessCanvas : MonoBehaviour
 	public void ShowIcon()
 	{
 		loading_icon.DOScale(1f, 0.1f);
-		// Loops forever. HideIcon only scales the icon to zero, so it keeps spinning while hidden.
+		// Loops until HideIcon kills it.
 		loading_icon.DORotate(new Vector3(0f, 0f, 90f), 1f, RotateMode.LocalAxisAdd).SetLoops(-1);
 	}
 
 	public void HideIcon()
 	{
+		loading_icon.DOKill();
 		loading_icon.DOScale(0f, 0.1f);
 	}
 

@@ -44,6 +44,10 @@ public class EndlessPanel : MonoBehaviour
 		endless_panel = this;
 		// Requests the around-player leaderboard as soon as the panel starts.
 		PlayFabController.playfab_control.GetAroundLeaderboardEndless();
+	}
+
+	private void OnEnable()
+	{
 		PlayFabController.PlayFabAroundEndlessLeaderboard += GenerateAroundLeaderboard;
 	}
 

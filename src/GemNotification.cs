@@ -11,11 +11,12 @@ public class GemNotification : MonoBehaviour
     public bool is_showing;
 
     /// <summary>
-    /// Reset kills running tweens and zeroes every scale, so a new pickup restarts the animation
-    /// from hidden.
+    /// An earlier notice is stopped and Reset kills running tweens and zeroes every scale, so a new
+    /// pickup restarts the animation from hidden.
     /// </summary>
     public void Pickup(int gem_amount)
     {
+        StopAllCoroutines();
         Reset();
         ps.GetComponent<UnscaledTimeParticles>().enabled = true;
         StartCoroutine(pickupCO(gem_amount));

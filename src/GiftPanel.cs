@@ -94,6 +94,8 @@ public class GiftPanel : MonoBehaviour
 
     public IEnumerator ClosePanelRewardCO()
     {
+        // Cleared at once, so a second tap on Next during the fade starts no second close.
+        open = false;
         StopCoroutine(ShowBonusCO());
         TwoTimesButton.DOKill();
         nextButton.DOKill();
@@ -108,9 +110,6 @@ public class GiftPanel : MonoBehaviour
         yield return new WaitForSecondsRealtime(0.2f);
         backing.enabled = false;
         ExploreController.ec.CheckState(false);
-        // This is cleared only after the fade, so a second close can start once this one has
-        // finished.
-        open = false;
     }
 
     public void CollectReward()
@@ -181,7 +180,11 @@ public class GiftPanel : MonoBehaviour
                 break;
             case ShowResult.Failed:
                 GameAnalyticsController.ga_control.DesignEvent("ExploreAd:failed");
-                // A failed ad restores both buttons so the player can retry or continue.
+                // A failed or skipped ad restores both buttons so the player can retry or continue.
+                TwoTimesButton.DOScale(1, 0f);
+                nextButton.DOScale(1, 0f);
+                break;
+            case ShowResult.Skipped:
                 TwoTimesButton.DOScale(1, 0f);
                 nextButton.DOScale(1, 0f);
                 break;

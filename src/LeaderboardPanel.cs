@@ -36,6 +36,10 @@ public class LeaderboardPanel : MonoBehaviour
     {
         lp = this;
         PlayFabController.playfab_control.GetAroundLeaderboard();
+    }
+
+    void OnEnable()
+    {
         PlayFabController.PlayFabAroundLeaderboard += GenerateAroundLeaderboard;
     }
 
@@ -108,6 +112,9 @@ public class LeaderboardPanel : MonoBehaviour
         // as unavailable.
         retry_button.GetComponent<EventTrigger>().enabled = false;
         retry_button.GetComponent<SVGImage>().DOFade(0.2f, 0.1f);
-        retry_button.GetComponentInChildren<SVGImage>().DOFade(0.2f, 0.1f);
+        foreach (SVGImage icon in retry_button.GetComponentsInChildren<SVGImage>())
+        {
+            icon.DOFade(0.2f, 0.1f);
+        }
     }
 }

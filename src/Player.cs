@@ -110,7 +110,7 @@ public class Player : MonoBehaviour {
         {
             // GetComponent<Wall>() below assumes every collider on ray_layer_mask has a Wall
             // component.
-            RaycastHit2D hit = Physics2D.Raycast(p.transform.position, Vector2.down, 0.4f, ray_layer_mask);
+            RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.down, 0.4f, ray_layer_mask);
             if (hit)
             {
                 // The !dead check keeps a second frame of contact from killing or reviving twice.
@@ -133,7 +133,7 @@ public class Player : MonoBehaviour {
 
         if (current_state == State.SLIDING_BELOW_HORIZONTAL)
         {
-            RaycastHit2D hit = Physics2D.Raycast(p.transform.position, Vector2.up, 0.4f, ray_layer_mask);
+            RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.up, 0.4f, ray_layer_mask);
             if (hit)
             {
                 if (hit.collider.GetComponent<Wall>().wall_type == Wall.WallType.DEADLY && !dead)
@@ -153,7 +153,7 @@ public class Player : MonoBehaviour {
 
         if (current_state == State.SLIDING_RIGHT_VERTICAL)
         {
-            RaycastHit2D hit = Physics2D.Raycast(p.transform.position, Vector2.left, 0.4f, ray_layer_mask);
+            RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.left, 0.4f, ray_layer_mask);
             if (hit)
             {
                 if (hit.collider.GetComponent<Wall>().wall_type == Wall.WallType.DEADLY && !dead)
@@ -173,7 +173,7 @@ public class Player : MonoBehaviour {
 
         if (current_state == State.SLIDING_LEFT_VERTICAL)
         {
-            RaycastHit2D hit = Physics2D.Raycast(p.transform.position, Vector2.right, 0.4f, ray_layer_mask);
+            RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.right, 0.4f, ray_layer_mask);
             if (hit)
             {
                 if (hit.collider.GetComponent<Wall>().wall_type == Wall.WallType.DEADLY && !dead)
@@ -483,7 +483,7 @@ public class Player : MonoBehaviour {
     /// </summary>
     public void CheckPowerups(Vector3 deathPos)
     {
-        p.current_state = State.MOVING;
+        current_state = State.MOVING;
         breakMode = true;
         CustomCamera.cc.StopBackwardsShake();
 

@@ -351,6 +351,7 @@ public class Popup : MonoBehaviour {
 
         // Disables the fade at once, cutting short the 0.2 s fade-out started in waitForClose.
         black_fade.enabled = false;
+        GetComponent<Image>().enabled = false;
         popupActive = false;
     }
 

@@ -25,16 +25,14 @@ public class SavedNotif : MonoBehaviour
         ps.SetActive(true);
         ps.GetComponent<UnscaledTimeParticles>().enabled = true;
 
-        // The duration is multiplied by the frame time, so this scale-in completes almost
-        // instantly.
-        saved_text_rect.DOScaleY(1, 0.2f * Time.deltaTime);
+        saved_text_rect.DOScaleY(1, 0.2f);
 
         // These waits use scaled time, so the sequence stalls while timeScale is zero.
         yield return new WaitForSeconds(0.1f);
-        circle.DOFillAmount(1, 1f * Time.deltaTime).SetEase(Ease.InExpo);
+        circle.DOFillAmount(1, 1f).SetEase(Ease.InExpo);
 
         yield return new WaitForSeconds(2f);
-        saved_text_rect.DOScaleY(0, 0.2f * Time.deltaTime);
+        saved_text_rect.DOScaleY(0, 0.2f);
 
 
         yield return new WaitForSeconds(0.2f);

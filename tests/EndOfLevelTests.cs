@@ -68,7 +68,6 @@ public class EndOfLevelTests : GameTest
 		Fill(sc).trackview_rect.gameObject.AddComponent<EventTrigger>();
 		sc.time_rect.localScale = sc.slowmo_meter.transform.localScale = Vector3.zero;
 		cp = Fill(New<CreditsPanel>(null, r), "boost_button", "bottomParticles");
-		cp.pr = new PlayerReward();
 		cp.next_button_rect.localScale = Vector3.zero;
 		cp.darkScreen.gameObject.AddComponent<Image>();
 		cp.bottomParticles = New<ParticleSystem>(null, cp.transform).gameObject;
@@ -203,8 +202,15 @@ public class EndOfLevelTests : GameTest
 		Assert.Equal((GameAnalytics.Events.Last(), 0f, "+30", true), ("Design:BoostAd:Tracks:failed", Controller.c.credit_boost_timer, cp.credits.text, lp.displayed));
 
 		Build("E2");
-		Count(30, () => { bb.WatchAdForBoost(); Assert.Equal((true, 2), (cp.adWaiting, Advertisement.StandInShown.Count)); });
-		Assert.Equal(3, Advertisement.StandInShown.Count);
+		Advertisement.StandInResult = ShowResult.Skipped;
+		Count(30);
+		bb.WatchAdForBoost();
+		Engine.Run(2f);
+		Assert.True(lp.displayed);
+
+		Build("E2");
+		Count(30, () => { bb.WatchAdForBoost(); Assert.Equal((true, 3), (cp.adWaiting, Advertisement.StandInShown.Count)); });
+		Assert.Equal(4, Advertisement.StandInShown.Count);
 	}
 
 	[Fact]
@@ -347,7 +353,7 @@ public class EndOfLevelTests : GameTest
 		Assert.True(ui.can_save);
 		ui.SetSlomoBar(1f);
 		Assert.Equal((false, true), (ui.can_save, notif.ps.activeSelf));
-		Engine.Run(0.2f);
+		Engine.Run(1.2f);
 		Assert.Equal((1f, 1f), (notif.circle.fillAmount, notif.saved_text_rect.localScale.y));
 		Engine.Run(3f);
 		Assert.Equal((false, 0f, 0f), (notif.ps.activeSelf, notif.circle.fillAmount, notif.saved_text_rect.localScale.y));
@@ -365,7 +371,7 @@ public class EndOfLevelTests : GameTest
 
 		Time.timeScale = 0;
 		Assert.Equal(new[] { 1f, 1.1f }, Loop(Fill(New<SpriteRenderer>().gameObject.AddComponent<Arrow>())));
-		foreach (var (speed, hit, back) in new[] { (CustomArrow.ARROWSPEED.none, 1f, 1.1f), (CustomArrow.ARROWSPEED.medium, 0.5f, 1.25f), (CustomArrow.ARROWSPEED.fast, 0.25f, 0.55f) })
+		foreach (var (speed, hit, back) in new[] { (CustomArrow.ARROWSPEED.none, 1f, 1.1f), (CustomArrow.ARROWSPEED.medium, 0.5f, 0.58f), (CustomArrow.ARROWSPEED.fast, 0.25f, 0.55f) })
 		{
 			var a = New<SpriteRenderer>().gameObject.AddComponent<CustomArrow>();
 			a.arrowspeed = speed;

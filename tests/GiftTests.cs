@@ -191,6 +191,11 @@ public class GiftTests : GameTest
         Assert.Equal(("+100", "+2"), (s.gp.creditValue.text, s.gp.gemValue.text));
         Assert.Equal((cr + 100, ge + 2), (Storage.st.pd.currency, Storage.st.pd.gems));
 
+        Advertisement.StandInResult = ShowResult.Skipped;
+        s.gp.WatchAdForBonus();
+        Engine.Run(0.1f);
+        Assert.Equal(1f, s.gp.nextButton.localScale.x);
+        Advertisement.StandInResult = ShowResult.Finished;
         s.gp.WatchAdForBonus();
         Engine.Run(1.5f);
         Assert.Equal((cr + 200, ge + 4), Balance);

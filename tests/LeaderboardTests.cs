@@ -104,6 +104,8 @@ public class LeaderboardTests : GameTest
         Engine.Run(3f);
         Assert.InRange(Countdown(cc.time_remaining), left - 3, left - 2);
 
+        cc.gameObject.SetActive(false);
+        cc.gameObject.SetActive(true);
         cc.DisplayCategory("yesterday");
         Engine.Run(0.5f);
         List<string> y = Shown(cc.records);
@@ -169,6 +171,8 @@ public class LeaderboardTests : GameTest
         Engine.Run(2f);
         Assert.InRange(Countdown(ec.time_remaining), left - 2, left - 1);
 
+        ec.gameObject.SetActive(false);
+        ec.gameObject.SetActive(true);
         ec.DisplayCategory("alltime");
         Engine.Run(0.5f);
         List<string> all = Shown(ec.records);

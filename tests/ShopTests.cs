@@ -88,6 +88,7 @@ public class ShopTests : GameTest
         Assert.Equal((500, 500), (Pd.currency, Acc.Currency["CR"]));
         Assert.False(ci.buy_button.gameObject.activeSelf);
         Engine.Run(2.1f);
+        Assert.False(Popup.p.GetComponent<Image>().enabled);
 
         Pf.logged_in = false;
         ci.Purchase();

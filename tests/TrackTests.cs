@@ -148,6 +148,12 @@ public class TrackTests : GameTest
             MakeWall(sides[i].Item1, Wall.WallType.DEADLY);
             Hold(0.5f * i);
             Assert.True(Engine.RunUntil(() => p.current_state == sides[i].Item2, 1));
+            if (i == 0)
+            {
+                // A shop preview that started later holds Player.p: the ship still checks its own wall.
+                Player.p = New<Player>("Preview");
+                Player.p.gameObject.SetActive(false);
+            }
             Engine.Frame();
             Assert.Equal((true, 1f, i + 1, i + 2), (p.dead, Time.timeScale, level.attempts, builds));
             Assert.False(p.rb2d.simulated || p.cc2d.enabled || p.skin_r.enabled || ctl.enabled || ctl.aim.activeSelf);
