@@ -111,7 +111,7 @@ public class LeaderboardPanel : MonoBehaviour
         // Disabling the EventTrigger blocks its input, and the fade to 0.2 alpha shows the button
         // as unavailable.
         retry_button.GetComponent<EventTrigger>().enabled = false;
-        retry_button.GetComponent<SVGImage>().DOFade(0.2f, 0.1f);
+        // GetComponentsInChildren includes the button's own image as well as its icon.
         foreach (SVGImage icon in retry_button.GetComponentsInChildren<SVGImage>())
         {
             icon.DOFade(0.2f, 0.1f);
